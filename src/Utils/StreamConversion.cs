@@ -1,0 +1,128 @@
+namespace Vector.Conversions.Utils
+{
+  using System;
+  using System.Text;
+
+  using Vector.Conversions.ByteStreams;
+
+  public static class StreamConversion
+  {
+    #region Member Functions
+    /// <summary>
+    /// Do the byte stream trimming only for non FP encodings
+    /// </summary>
+    public static bool DoTrimByteStream(Conversions.IConversion conversion, ref CodedByteStream codedByteStream, out Conversions.ConvResult convResult)
+    {
+      convResult = null;
+      var field = conversion.AsField;
+      // Fields are never trimmed.
+      if (field != null)
+      {
+        return true;
+      }
+
+      Conversions.IConversionAtom atom = conversion.AsAtom;
+
+      // Bits are rounded up to whole bytes, e.g. 10 bits need 2 bytes.
+      int neededByteLength = (atom.BitLength + 7) / 8;
+      Conversions.Encoding encoding = conversion.RawEncoding;
+
+      // don't trim any floating point encodings
+      if (encoding == Conversions.Encoding.fp || encoding == Conversions.Encoding.dbl)
+      {
+        return true;
+      }
+
+      int actByteLength = codedByteStream.Length;
+      byte[] data = codedByteStream.GetBytes;
+
+      if (actByteLength == neededByteLength)
+      {
+        return true;
+      }
+
+      if (actByteLength == 0)
+      {
+        // An empty stream is accepted only when zero bytes are needed; otherwise the result is
+        // StreamTooShort.
+        return neededByteLength == 0 || InternalUtils.Error(out convResult, Conversions.Level.Error, Conversions.Validity.IncorrectInputFormat,
+                                                            Conversions.ValidityDetail.StreamTooShort);
+      }
+
+      // The all-zero reference for the dropped leading bytes; diff must not exceed 8.
+      byte[] compBytes = new byte[8];
+
+      Conversions.Validity validity = Conversions.Validity.Valid;
+
+      if (neededByteLength < actByteLength)
+      {
+        int diff = actByteLength - neededByteLength;
+
+        switch (encoding)
+        {
+          case Conversions.Encoding.sgn:
+          case Conversions.Encoding.sgn1c:
+          case Conversions.Encoding.sgnSm:
+            byte[] compBytesSigned = new byte[] {0xFF, 0xFF, 0xFF, 0xFF,
+                                                 0xFF, 0xFF, 0xFF, 0xFF};
+            // The dropped leading bytes must all be 0x00 or all 0xFF, so the value still fits
+            // after trimming.
+            bool equalZero = ByteArrUtil.Equals(compBytes, data, diff);
+            bool equal1 = ByteArrUtil.Equals(compBytesSigned, data, diff);
+            if (!equalZero && !equal1)
+            {
+              validity = Conversions.Validity.NotValid;
+            }
+            else if (equalZero && data[diff] >= 0x80)
+            {
+              validity = Conversions.Validity.OverFlow;
+            }
+            else if (equal1 && data[diff] <= 0x7F)
+            {
+              validity = Conversions.Validity.UnderFlow;
+            }
+      
+            break;
+          case Conversions.Encoding.uns:
+          case Conversions.Encoding.bcd:
+          case Conversions.Encoding.bcdu:
+          case Conversions.Encoding.asc:
+          case Conversions.Encoding.ucs2:
+          case Conversions.Encoding.utf8:
+            // For unsigned and text encodings, any non-zero dropped byte is overflow.
+            if (!ByteArrUtil.Equals(compBytes, data, diff))
+            {
+              validity = Conversions.Validity.OverFlow;
+            }
+            break;
+          default:
+            validity = Conversions.Validity.NotValid;
+            break;
+        }
+      }
+
+      if (validity != Conversions.Validity.Valid)
+      {
+        return InternalUtils.Error(out convResult, Conversions.Level.Error, validity,
+                                   Conversions.ValidityDetail.StreamTooLong);
+      }
+
+      // Reached when the stream is shorter than needed too; the adjustment is left to
+      // AdaptCodedByteStream.
+      ByteStreamUtil.AdaptCodedByteStream(ref codedByteStream, neededByteLength);
+      
+
+      return true;
+    }
+
+    /// <summary>
+    /// Same check as the overload above, with the error details discarded.
+    /// </summary>
+    public static bool DoTrimByteStream(Conversions.IConversion conversion, ref CodedByteStream codedByteStream)
+    {
+      Conversions.ConvResult convResult;
+      return DoTrimByteStream(conversion, ref codedByteStream, out convResult);
+    }
+    #endregion
+  }
+}
