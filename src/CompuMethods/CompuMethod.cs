@@ -4,17 +4,6 @@ using Vector.Conversions.Utils;
 
 namespace Vector.Conversions.CompuMethods
 {
-    /// <summary>
-    /// Converts in both directions between physical and coded values; results go into the ref
-    /// argument and the bool tells success, with details in convResult.
-    /// </summary>
-    public interface ICompuMethod
-    {
-        IConversion Conversion { get; }
-        bool Phys2Coded(IValue physValue, ref IValue codedValue, out ConvResult convResult);
-        bool Coded2Phys(IValue codedValue, ref IValue physValue, out ConvResult convResult);
-
-    }
     public abstract class CompuMethod : ICompuMethod
     {
         internal CompuMethod(IConversion conversion)

@@ -4,11 +4,6 @@ using Vector.Conversions.Utils;
 
 namespace Vector.Conversions.CompuMethods
 {
-    public interface ICompuMethodFormula : ICompuMethod
-    {
-        string FormulaStr { get; }
-    }
-
     /// <summary>
     /// Applies one formula in a single direction; the opposite direction reports
     /// InverseComputationNotAllowed.

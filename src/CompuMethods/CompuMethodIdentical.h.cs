@@ -1,9 +1,7 @@
 using System.Linq;
-using System.Text;
 using System.Diagnostics;
 
 using Vector.Conversions.Conversions;
-using Vector.Conversions.Conversions.Versioning;
 using Vector.Conversions.Utils;
 
 namespace Vector.Conversions.CompuMethods

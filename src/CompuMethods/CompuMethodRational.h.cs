@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Vector.Conversions.Conversions;
-using Vector.Conversions.Conversions.Versioning;
 using Vector.Conversions.Utils;
 using System;
 

@@ -28,7 +28,7 @@ namespace Vector.Conversions.Conversions
         /// <param name="roundBehavior">Rounding behavior</param>
         /// <param name="bitLength">Bit length of the value</param>
         internal ValueCoded(Encoding encoding, bool isField, RoundBehavior roundBehavior, int bitLength)
-            : base(encoding, isField, roundBehavior, DisplayFormat.Decimal)
+            : base(encoding, isField, roundBehavior, DisplayFormat.d)
         {
             // Signed encodings need this width to place the sign bit; unsigned, BCD, float and
             // text encodings ignore it.

@@ -191,6 +191,10 @@ namespace Vector.Conversions.Conversions
         String LengthKeyQualifier { get; }
     }
     
+    public interface IConversionFieldNoSizeInfo : IConversionField, IConversion, IQualified
+    {
+    }
+    
     public interface IConversionFieldTerminated : IConversionField, IConversion, IQualified
     {
         /// <summary>
@@ -532,6 +536,10 @@ namespace Vector.Conversions.Intervals
         String AssignedText { get; }
     }
     
+    public interface II2PIntervalProcedure : II2PInterval, Vector.Conversions.Intervals.IInterval
+    {
+    }
+    
     /// <summary>
     /// Extends II2PIntervalText. A visitor call made through an II2PIntervalTableRow reference
     /// binds to the TableRow overload, and one made through an II2PIntervalText reference binds to
@@ -629,6 +637,10 @@ namespace Vector.Conversions.Intervals
         /// Null means no inverse value is set, which is distinct from 0.
         /// </summary>
         Nullable<Double> InverseValue { get; set; }
+    }
+    
+    public interface IP2IIntervalProcedure : Vector.Conversions.Intervals.IP2IInterval, Vector.Conversions.Intervals.IInterval
+    {
     }
     
     public interface IP2IIntervalText : Vector.Conversions.Intervals.IP2IInterval, Vector.Conversions.Intervals.IInterval

@@ -600,7 +600,7 @@ namespace Vector.Conversions.Intervals
             var format = conversion.DisplayFormat;
             // Non-atomic conversions fall back to Round behaviour. The second ValuePhys argument
             // marks the value as belonging to a non-atomic conversion.
-            var roundBehavior = conversionAtom != null ? conversionAtom.RoundBehavior : RoundBehavior.Round;
+            var roundBehavior = conversionAtom != null ? conversionAtom.RoundBehavior : RoundBehavior.AlwaysRoundUnsignedInts;
 
             return new ValuePhys(physEncoding, conversionAtom == null, roundBehavior, format);
         }
@@ -614,7 +614,7 @@ namespace Vector.Conversions.Intervals
             var physEncoding = conversion.PhysicalEncoding;
             var rawEncoding = conversion.RawEncoding;
             var conversionAtom = conversion as IConversionAtom;
-            var roundBehavior = conversionAtom != null ? conversionAtom.RoundBehavior : RoundBehavior.Round;
+            var roundBehavior = conversionAtom != null ? conversionAtom.RoundBehavior : RoundBehavior.AlwaysRoundUnsignedInts;
 
             if (conversionAtom != null)
             {

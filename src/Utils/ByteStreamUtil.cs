@@ -407,7 +407,7 @@ namespace Vector.Conversions.Utils
       /// </summary>
       /// <param name="byteStream">stream of raw values.</param>
       /// <returns>True, if the value stream is valid BCD..</returns>
-      public static bool IsValidBcd(ByteStream byteStream)
+      public static bool IsValidBcd(this ByteStream byteStream)
       {
          for (int i = 0; i < byteStream.Length; i++)
          {
@@ -434,7 +434,7 @@ namespace Vector.Conversions.Utils
       /// </summary>
       /// <param name="byteStream">stream of raw values.</param>
       /// <returns>True, if the value stream is valid BCDU.</returns>
-      public static bool IsValidBcdU(ByteStream byteStream)
+      public static bool IsValidBcdU(this ByteStream byteStream)
       {
          for (int i = 0; i < byteStream.Length; i++)
          {
@@ -456,7 +456,7 @@ namespace Vector.Conversions.Utils
       /// <param name="iDecValues">Stream of decimal numbers.</param>
       /// <param name="oBcdValues">Stream of decimal numbers that are interpreted as BCD values.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertDecFieldToBcdField(ByteStream iDecValues, out ByteStream oBcdValues)
+      public static bool ConvertDecFieldToBcdField(this ByteStream iDecValues, out ByteStream oBcdValues)
       {
          int _;
          int length = iDecValues.Length; // cache
@@ -534,7 +534,7 @@ namespace Vector.Conversions.Utils
       /// <param name="iBcdValues">Stream of decimal numbers that are interpreted as BCD values.</param>
       /// <param name="oDecValues">Stream of decimal numbers.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertBcdFieldToDecField(ByteStream iBcdValues, out ByteStream oDecValues)
+      public static bool ConvertBcdFieldToDecField(this ByteStream iBcdValues, out ByteStream oDecValues)
       {
          int _;
          int length = iBcdValues.Length; // cache
@@ -574,7 +574,7 @@ namespace Vector.Conversions.Utils
       /// <param name="iBcdUValues">Stream of decimal numbers that are interpreted as BCDU values.</param>
       /// <param name="oDecValues">Stream of decimal numbers.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertBcdUFieldToDecField(ByteStream iBcdUValues, out ByteStream oDecValues)
+      public static bool ConvertBcdUFieldToDecField(this ByteStream iBcdUValues, out ByteStream oDecValues)
       {
          if (iBcdUValues.Length % 2 > 0)
          {
@@ -647,7 +647,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The uint interpretation stored at this uint pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(CodedByteStream codedByteStream, out uint oResult)
+      public static bool Convert(this CodedByteStream codedByteStream, out uint oResult)
       {
          ConvDetail convDetail;
 
@@ -699,7 +699,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The uint interpretation stored at this uint pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertBcd(CodedByteStream codedByteStream, out uint oResult)
+      public static bool ConvertBcd(this CodedByteStream codedByteStream, out uint oResult)
       {
          ConvDetail convDetail;
 
@@ -762,7 +762,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The uint interpretation stored at this uint pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertBcdu(CodedByteStream codedByteStream, out uint oResult)
+      public static bool ConvertBcdu(this CodedByteStream codedByteStream, out uint oResult)
       {
          ConvDetail convDetail;
 
@@ -807,7 +807,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The ulong interpretation stored at this ulong pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(CodedByteStream codedByteStream, out ulong oResult)
+      public static bool Convert(this CodedByteStream codedByteStream, out ulong oResult)
       {
          ConvDetail convDetail;
 
@@ -855,7 +855,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The ulong interpretation stored at this ulong pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertBcd(CodedByteStream codedByteStream, out ulong oResult)
+      public static bool ConvertBcd(this CodedByteStream codedByteStream, out ulong oResult)
       {
          ConvDetail convDetail;
 
@@ -936,7 +936,7 @@ namespace Vector.Conversions.Utils
       /// <param name="oResult">The integer interpretation stored at this integer pointer.</param>
       /// <param name="bitLength">The number of bits to be interpreted as the integer value.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(CodedByteStream codedByteStream, out int oResult, int bitLength = 32)
+      public static bool Convert(this CodedByteStream codedByteStream, out int oResult, int bitLength = 32)
       {
          ConvDetail convDetail;
 
@@ -979,7 +979,7 @@ namespace Vector.Conversions.Utils
       /// <param name="oResult">The integer interpretation stored at this integer pointer.</param>
       /// <param name="bitLength">The number of bits to be interpreted as the integer value.</param>
       /// <returns>True, if the coded byte steam was successfully converted to the desired int value.</returns>
-      public static bool Convert1C(CodedByteStream codedByteStream, out int oResult, int bitLength = 32)
+      public static bool Convert1C(this CodedByteStream codedByteStream, out int oResult, int bitLength = 32)
       {
          ConvDetail convDetail;
 
@@ -1047,7 +1047,7 @@ namespace Vector.Conversions.Utils
       /// <param name="oResult">The integer interpretation stored at this integer pointer.</param>
       /// <param name="bitLength">The number of bits to be interpreted as the integer value.</param>
       /// <returns>True, if the coded byte steam was successfully converted to the desired int value.</returns>
-      public static bool ConvertSM(CodedByteStream codedByteStream, out int oResult, int bitLength = 32)
+      public static bool ConvertSM(this CodedByteStream codedByteStream, out int oResult, int bitLength = 32)
       {
          ConvDetail convDetail;
 
@@ -1125,7 +1125,7 @@ namespace Vector.Conversions.Utils
       /// <param name="oResult">The long interpretation stored at this long pointer.</param>
       /// <param name="bitLength">The number of bits to be interpreted as the long value.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(CodedByteStream codedByteStream, out long oResult, int bitLength = 64)
+      public static bool Convert(this CodedByteStream codedByteStream, out long oResult, int bitLength = 64)
       {
          ConvDetail convDetail;
 
@@ -1168,7 +1168,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The float interpretation stored at this float pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(CodedByteStream codedByteStream, out float oResult)
+      public static bool Convert(this CodedByteStream codedByteStream, out float oResult)
       {
          ConvDetail convDetail;
 
@@ -1209,7 +1209,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The double interpretation stored at this double pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(CodedByteStream codedByteStream, out double oResult)
+      public static bool Convert(this CodedByteStream codedByteStream, out double oResult)
       {
          ConvDetail convDetail;
 
@@ -1245,7 +1245,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The string interpretation stored at this string pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(CodedByteStream codedByteStream, out string oResult)
+      public static bool Convert(this CodedByteStream codedByteStream, out string oResult)
       {
          ConvDetail convDetail;
 
@@ -1283,7 +1283,7 @@ namespace Vector.Conversions.Utils
       /// <param name="codedByteStream">The stream whose contents shall be used for interpretation.</param>
       /// <param name="oResult">The string interpretation stored at this string pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertW(CodedByteStream codedByteStream, out string oResult)
+      public static bool ConvertW(this CodedByteStream codedByteStream, out string oResult)
       {
          ConvDetail convDetail;
 
@@ -1317,7 +1317,7 @@ namespace Vector.Conversions.Utils
       /// <param name="value">The uint value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(uint value, out CodedByteStream oResult)
+      public static bool Convert(this uint value, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 
@@ -1349,7 +1349,7 @@ namespace Vector.Conversions.Utils
       /// <param name="value">The uint value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertBcd(uint value, out CodedByteStream oResult)
+      public static bool ConvertBcd(this uint value, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 
@@ -1389,7 +1389,7 @@ namespace Vector.Conversions.Utils
       /// <param name="value">The uint value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertBcdu(uint value, out CodedByteStream oResult)
+      public static bool ConvertBcdu(this uint value, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 
@@ -1420,7 +1420,7 @@ namespace Vector.Conversions.Utils
       /// <param name="value">The ulong value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(ulong value, out CodedByteStream oResult)
+      public static bool Convert(this ulong value, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 
@@ -1449,7 +1449,7 @@ namespace Vector.Conversions.Utils
       /// <param name="value">The uint value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertBcd(ulong value, out CodedByteStream oResult)
+      public static bool ConvertBcd(this ulong value, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 
@@ -1541,7 +1541,7 @@ namespace Vector.Conversions.Utils
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <param name="bitLength">The number of bits to be interpreted as the int value.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(int value, out CodedByteStream oResult, int bitLength = 32)
+      public static bool Convert(this int value, out CodedByteStream oResult, int bitLength = 32)
       {
          ConvDetail convDetail;
 
@@ -1614,7 +1614,7 @@ namespace Vector.Conversions.Utils
       /// <param name="oResult">The <see cref="CodedByteStream"/> that holds the converted value.</param>
       /// <param name="bitLength">The number of bits in which the value shall be converted (defaults to 32).</param>
       /// <returns>True, if the value was converted properly.</returns>
-      public static bool Convert1C(int value, out CodedByteStream oResult, int bitLength = 32)
+      public static bool Convert1C(this int value, out CodedByteStream oResult, int bitLength = 32)
       {
          ConvDetail convDetail;
 
@@ -1680,7 +1680,7 @@ namespace Vector.Conversions.Utils
       /// <param name="oResult">The <see cref="CodedByteStream"/> that holds the converted value.</param>
       /// <param name="bitLength">The number of bits in which the value shall be converted (defaults to 32).</param>
       /// <returns>True, if the value was converted properly.</returns>
-      public static bool ConvertSM(int value, out CodedByteStream oResult, int bitLength = 32)
+      public static bool ConvertSM(this int value, out CodedByteStream oResult, int bitLength = 32)
       {
          ConvDetail convDetail;
 
@@ -1767,7 +1767,7 @@ namespace Vector.Conversions.Utils
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <param name="bitLength">The number of bits to be interpreted as the long value.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(long value, out CodedByteStream oResult, int bitLength = 64)
+      public static bool Convert(this long value, out CodedByteStream oResult, int bitLength = 64)
       {
          ConvDetail convDetail;
 
@@ -1799,7 +1799,7 @@ namespace Vector.Conversions.Utils
       /// <param name="value">The float value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(float value, out CodedByteStream oResult)
+      public static bool Convert(this float value, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 
@@ -1831,7 +1831,7 @@ namespace Vector.Conversions.Utils
       /// <param name="value">The double value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(double value, out CodedByteStream oResult)
+      public static bool Convert(this double value, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 
@@ -1916,7 +1916,7 @@ namespace Vector.Conversions.Utils
       /// <param name="charField">The string value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool Convert(string charField, out CodedByteStream oResult)
+      public static bool Convert(this string charField, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 
@@ -1961,7 +1961,7 @@ namespace Vector.Conversions.Utils
       /// <param name="charField">The string value that is to be converted.</param>
       /// <param name="oResult">The <see cref="CodedByteStream"/> representation stored at this pointer.</param>
       /// <returns>True if conversion succeeded, false otherwise.</returns>
-      public static bool ConvertW(string charField, out CodedByteStream oResult)
+      public static bool ConvertW(this string charField, out CodedByteStream oResult)
       {
          ConvDetail convDetail;
 

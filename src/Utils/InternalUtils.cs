@@ -53,5 +53,19 @@ namespace Vector.Conversions.Utils
 		}
 
 		#endregion
+
+		#region Text encodings
+
+		/// <summary>
+		/// Makes code page 1252, which the asc and utf8 conversions use, available on .NET;
+		/// runs once when the assembly is loaded.
+		/// </summary>
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void RegisterCodePages()
+		{
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+		}
+
+		#endregion
 	}
 }

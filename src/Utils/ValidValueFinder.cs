@@ -1,10 +1,7 @@
 using System;
-using System.Text;
 using Vector.Conversions.ByteStreams;
 using Vector.Conversions.Conversions;
 using Vector.Conversions.Intervals;
-using Vector.ToolsUtils.Addins;
-using Vector.Conversions.Conversions.Internal;
 
 namespace Vector.Conversions.Utils
 {
@@ -361,7 +358,7 @@ namespace Vector.Conversions.Utils
                 // Example: an exclusion [5, 10] whose upper limit is inside it gives 11. If the
                 // limit is outside the exclusion, 10 itself is already valid. The + 1 wraps to 0
                 // at UInt32.MaxValue.
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + 1 : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
                 if (newValue > convMax)
                     continue;// Impossible, out of range
 
@@ -424,7 +421,7 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + 1 : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
                 if (newValue > convMax)
                     continue;// Impossible, out of range
 
@@ -489,7 +486,7 @@ namespace Vector.Conversions.Utils
 
                 // The arithmetic + 1 is applied to the converted integer; it does not carry in
                 // decimal digits.
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + 1 : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
                 if (newValue > convMax)
                     continue;// Impossible, out of range
 
@@ -552,7 +549,7 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + 1 : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
                 if (newValue > convMax)
                     continue;// Impossible, out of range
 
@@ -615,7 +612,7 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + 1 : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
                 if (newValue > convMax)
                     continue;// Impossible, out of range
 
@@ -678,7 +675,7 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + 1 : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
                 if (newValue > convMax)
                     continue;// Impossible, out of range
 
@@ -741,7 +738,7 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + 1 : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
                 if (newValue > convMax)
                     continue;// Impossible, out of range
 
@@ -804,7 +801,7 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + 1 : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
                 if (newValue > convMax)
                     continue;// Impossible, out of range
 
@@ -879,7 +876,7 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + epsilon : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + epsilon : interValUpperInt;
                 // Written as a negation so that a NaN candidate is also skipped.
                 if (!(newValue <= convMax))
                     continue;// Impossible, out of range
@@ -953,7 +950,7 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                newValue = (interBoundary == IntervalBoundary.IsInInterval) ? interValUpperInt + epsilon : interValUpperInt;
+                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + epsilon : interValUpperInt;
                 if (!(newValue <= convMax))
                     continue;// Impossible, out of range
 
