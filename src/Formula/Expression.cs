@@ -547,6 +547,11 @@ namespace Vector.Conversions.Formula
             return SyntaxStatus.Success;
         }
 
+        internal static bool IsKnownFunction(Token token)
+        {
+            return IdentifyFunction(token) != Type.Unknown;
+        }
+
         private static Type IdentifyFunction(Token token)
         {
             var id = token.Lexem;
