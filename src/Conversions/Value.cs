@@ -218,6 +218,8 @@ namespace Vector.Conversions.Conversions
                     validity = Validity.OverFlow;
                     break;
                 case Encoding.sgn:
+                case Encoding.sgn1c:
+                case Encoding.sgnSm:
                     if (value <= Int32.MaxValue)  // 0 <= ulong <=  max(int32)
                     {
                         mValues.mInt = (Int32)value;
@@ -278,11 +280,9 @@ namespace Vector.Conversions.Conversions
                     mValues.mUint64 = value;
                     return true;
                 case Encoding.sgn64:
-                    // Only values up to Int32.MaxValue pass this check, even though the target is
-                    // 64-bit. For example, 3000000000 is rejected with OverFlow.
-                    if (value <= Int32.MaxValue)  // 0 <= ulong <=  max(int32)
+                    if (value <= Int64.MaxValue)  // 0 <= ulong <=  max(int64)
                     {
-                        mValues.mInt64 = (Int32)value;
+                        mValues.mInt64 = (Int64)value;
                         return true;
                     }
                     // else falls through
@@ -401,6 +401,8 @@ namespace Vector.Conversions.Conversions
                     validity = Validity.OverFlow;
                     break;
                 case Encoding.sgn:
+                case Encoding.sgn1c:
+                case Encoding.sgnSm:
                     if (value >= int.MinValue && value <= int.MaxValue)  // cast to int32 without overflow
                     {
                         mValues.mInt = (int)value;
@@ -466,8 +468,6 @@ namespace Vector.Conversions.Conversions
                     validity = Validity.OverFlow;
                     break;
                 case Encoding.sgn64:
-                    // sgn1c and sgnSm have no case in this overload, so setting a long on those
-                    // encodings ends in IncorrectInputFormat.
                     mValues.mInt64 = value;
                     return true;
             }
@@ -589,6 +589,8 @@ namespace Vector.Conversions.Conversions
                     mValues.mUnsignedInt = value;
                     return true;
                 case Encoding.sgn:
+                case Encoding.sgn1c:
+                case Encoding.sgnSm:
                     if (value <= Int32.MaxValue)
                     {
                         mValues.mInt = (Int32)value;
@@ -940,6 +942,8 @@ namespace Vector.Conversions.Conversions
                     validity = Validity.OverFlow;
                     break;
                 case Encoding.sgn:
+                case Encoding.sgn1c:
+                case Encoding.sgnSm:
                     if (value >= int.MinValue && value <= int.MaxValue)  // min(int32) <= float <= max(int32)
                     {
                         // Signed targets are always rounded half to even, whatever RoundBehavior
@@ -1089,7 +1093,7 @@ namespace Vector.Conversions.Conversions
                     // DOUBLE_NEAR_NULL is a small negative tolerance. Tiny negative values such as
                     // -1e-11 pass this check and are then rounded to 0.
                     if (!IsUnderflow(value, DOUBLE_NEAR_NULL, ref convResult) &&
-                        !IsOverflow(value, 151587081, ref convResult))
+                        !IsOverflow(value, 9999, ref convResult))
                     {
                         // Math.Round rounds half to even. For example, 2.5 is stored as 2 and the
                         // result is flagged ResultWasRounded.
@@ -1101,7 +1105,7 @@ namespace Vector.Conversions.Conversions
                     return false;
                 case Encoding.bcd:
                     if (!IsUnderflow(value, DOUBLE_NEAR_NULL, ref convResult) &&
-                        !IsOverflow(value, 2576980377, ref convResult))
+                        !IsOverflow(value, 99999999, ref convResult))
                     {
                         mValues.mUnsignedInt = (uint)Math.Round(value);
                         IsInTolerance(value, (double)mValues.mUnsignedInt, out convResult);
@@ -1126,6 +1130,8 @@ namespace Vector.Conversions.Conversions
                     // else falls through
                     return false;
                 case Encoding.sgn:
+                case Encoding.sgn1c:
+                case Encoding.sgnSm:
                     // The bounds are int32's limits. Overflow is tested before underflow, so a
                     // value can set only one of the two error results.
                     if (!IsOverflow(value, 2147483647, ref convResult) &&
@@ -1184,7 +1190,7 @@ namespace Vector.Conversions.Conversions
                         IsInTolerance(value, (double)mValues.mUint64, out convResult);
                         return true;
                     }
-                    return true;
+                    return InternalUtils.Error(out convResult, Level.Error, value < 0 ? Validity.UnderFlow : Validity.OverFlow, ValidityDetail.ComputationFailed);
                 case Encoding.sgn64:
                     if (value >= Int64.MinValue && value <= Int64.MaxValue)
                     {
@@ -1192,7 +1198,7 @@ namespace Vector.Conversions.Conversions
                         IsInTolerance(value, (double)mValues.mInt64, out convResult);
                         return true;
                     }
-                    return true;
+                    return InternalUtils.Error(out convResult, Level.Error, value < 0 ? Validity.UnderFlow : Validity.OverFlow, ValidityDetail.ComputationFailed);
                 case Encoding.bcd64:
                     // Only the lower bound is checked here before rounding.
                     if (!IsUnderflow(value, DOUBLE_NEAR_NULL, ref convResult) )

@@ -38,11 +38,10 @@ namespace Vector.Conversions.Intervals
 
         public override bool GetPhysicalValue(CodedByteStream coded, out string symb, out ConvResult convResult)
         {
-            // The symbolic text is always filled in, yet the method returns false and leaves
-            // convResult null.
+            // The symbolic text is the row's name or its text; convResult stays null on success.
             symb = mUseTableRowNameAsSymbolicValue ? Name : Text;
             convResult = null;
-            return false;
+            return true;
         }
 
         public override bool GetPhysicalValue(CodedByteStream coded, out uint value, out ConvResult convResult)

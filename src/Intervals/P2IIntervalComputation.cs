@@ -533,20 +533,18 @@ namespace Vector.Conversions.Intervals
             }
 
             IValue codedValue = PrepareCodedValue(Conversion, ref physValue);
-            ConvResult computeResult;
 
             if (Phys2Internal != null)
             {
-                if (!Phys2Internal.Phys2Coded(physValue, ref codedValue, out computeResult))
+                if (!Phys2Internal.Phys2Coded(physValue, ref codedValue, out convResult))
                 {
-                    // A failed formula returns false with a null convResult, because computeResult
-                    // is dropped.
+                    // A failed formula hands on the compu-method's result.
                     return false;
                 }
             }
             else if (Internal2Phys != null)
             {
-                if (!Internal2Phys.Phys2Coded(physValue, ref codedValue, out computeResult))
+                if (!Internal2Phys.Phys2Coded(physValue, ref codedValue, out convResult))
                 {
                     return false;
                 }

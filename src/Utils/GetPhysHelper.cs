@@ -299,8 +299,8 @@ namespace Vector.Conversions.Utils
             convResult = new ConvResult();
             // Is Phys was equal to the minLimit or the maxLimit, conversionResult was also true
             // Now phys == excludedRange, so it is false
-            // but not a "computation failed", its just a "warning"
-			if (conversionResult) convResult.Level = Level.Warning;
+            // but not a "computation failed", its just a "warning"; a failed conversion is an error
+			convResult.Level = conversionResult ? Level.Warning : Level.Error;
             convResult.ValidityDetail = ValidityDetail.ValueInRangeExclusion;
             if (tmpInter != null)
             {

@@ -63,6 +63,7 @@ namespace Vector.Conversions.Utils
           case Conversions.Encoding.sgn:
           case Conversions.Encoding.sgn1c:
           case Conversions.Encoding.sgnSm:
+          case Conversions.Encoding.sgn64:
             byte[] compBytesSigned = new byte[] {0xFF, 0xFF, 0xFF, 0xFF,
                                                  0xFF, 0xFF, 0xFF, 0xFF};
             // The dropped leading bytes must all be 0x00 or all 0xFF, so the value still fits
@@ -86,6 +87,8 @@ namespace Vector.Conversions.Utils
           case Conversions.Encoding.uns:
           case Conversions.Encoding.bcd:
           case Conversions.Encoding.bcdu:
+          case Conversions.Encoding.uns64:
+          case Conversions.Encoding.bcd64:
           case Conversions.Encoding.asc:
           case Conversions.Encoding.ucs2:
           case Conversions.Encoding.utf8:

@@ -79,7 +79,8 @@ namespace Vector.Conversions.Utils
     }
 
     /// <summary>
-    /// Only ucs2 input is written with SetW; utf8 and asc input goes through Set after conversion.
+    /// Writes the text of iValue into oValue as wide text with SetW; utf8 and asc input is
+    /// converted to wide text first.
     /// </summary>
     public static bool ToUtf16(IValue iValue, ref IValue oValue, out ConvResult convResult)
     {
@@ -96,7 +97,7 @@ namespace Vector.Conversions.Utils
         {
           string valU8;
           return iValue.Get(out valU8, out convResult) &&
-                 oValue.Set(TextConverter.ConvertU2W(valU8), ref convResult);
+                 oValue.SetW(TextConverter.ConvertU2W(valU8), ref convResult);
 
         }
 
@@ -104,7 +105,7 @@ namespace Vector.Conversions.Utils
         {
           string valA;
           return iValue.Get(out valA, out convResult) &&
-                 oValue.Set(TextConverter.ConvertA2W(valA), ref convResult);
+                 oValue.SetW(TextConverter.ConvertA2W(valA), ref convResult);
         }
 
         default:
