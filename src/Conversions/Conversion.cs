@@ -745,43 +745,52 @@ namespace Vector.Conversions.Conversions
 
         public override bool GetRawByteStream(CodedByteStream coded, out RawByteStream stream, out ConvResult convResult)
         {
-            // Byte order is reversed before masking, so the mask is always applied to the high-low
-            // layout.
+            // The mask and the raw format check work on the high-low layout; the bytes of a
+            // low-high atom are reversed after them.
             stream = new RawByteStream(coded.GetBytes);
+            bool result = true;
+            convResult = null;
+
+            // When the mask can't be applied (stream longer than 8 bytes or bit length over 64),
+            // success is returned without running the raw format check.
+            if (!ApplyBitMaskInSynthesis || ApplyBitMask(stream))
+            {
+                var formatCheckerRaw = new FormatCheckerRaw(this);
+                result = formatCheckerRaw.Check(stream, out convResult);
+            }
 
             if(!IsByteOrderHighLow)
                 stream.Reverse();
 
-            if (ApplyBitMaskInSynthesis && (mBitMask != 0))
+            return result;
+        }
+
+        /// <summary>
+        /// Applies BitMask to a stream in the high-low layout. Returns false, leaving the stream
+        /// unchanged, when a mask is set but the stream is longer than 8 bytes or the bit length
+        /// is over 64.
+        /// </summary>
+        private bool ApplyBitMask(ByteStream stream)
+        {
+            if (mBitMask == 0)
+                return true;
+            int len=stream.Length;
+            if (len > 8) // BitMask logic can only be done on 64 bits'wide raw
+                return false;
+            if (mBitLength > 64) // max 64 bits (specification of bitLength)
+                return false;
+            byte[] raw = stream.GetBytes;
+            // Byte i is moved to its place in a 64-bit word, masked, and moved back. For 2
+            // bytes with mask 0x0FF0, byte 0 is masked with 0x0F and byte 1 with 0xF0.
+            int rawIndex = len - 1;
+            for (int i = 0; i < len; i++)
             {
-                int len=stream.Length;
-                // When the stream is longer than 8 bytes or the bit length is over 64, the masking
-                // is skipped and success is returned without running the raw format check.
-                if (len > 8) // BitMask logic can only be done on 64 bits'wide raw
-                {
-                    convResult = null;
-                    return true;
-                }
-                if (mBitLength > 64) // max 64 bits (specification of bitLength)
-                {
-                    convResult = null;
-                    return true;
-                }
-                byte[] raw = stream.GetBytes;
-                // Byte i is moved to its place in a 64-bit word, masked, and moved back. For 2
-                // bytes with mask 0x0FF0, byte 0 is masked with 0x0F and byte 1 with 0xF0.
-                int rawIndex = len - 1;
-                for (int i = 0; i < len; i++)
-                {
-                    ulong tmp = (ulong)raw[i] << (rawIndex * 8);
-                    raw[i] = (byte)((tmp & mBitMask) >> (rawIndex * 8));
-                    rawIndex--;
-                }
-                stream.SetBytes(raw,len);
+                ulong tmp = (ulong)raw[i] << (rawIndex * 8);
+                raw[i] = (byte)((tmp & mBitMask) >> (rawIndex * 8));
+                rawIndex--;
             }
-            
-            var formatCheckerRaw = new FormatCheckerRaw(this);
-            return formatCheckerRaw.Check(stream, out convResult);
+            stream.SetBytes(raw,len);
+            return true;
         }
 
         #endregion
@@ -791,9 +800,11 @@ namespace Vector.Conversions.Conversions
         public override bool GetCodedByteStream(RawByteStream raw, out CodedByteStream stream, out ConvResult convResult)
         {
             stream = new CodedByteStream(raw.GetBytes, raw.Length);
-            // The order is reversed here to undo the reversal done in GetRawByteStream.
+            // The order is reversed here to undo the reversal done in GetRawByteStream; the mask
+            // is then always applied, on the high-low layout.
             if(!IsByteOrderHighLow)
                 stream.Reverse();
+            ApplyBitMask(stream);
 
             convResult = null;
             return true;
@@ -826,7 +837,7 @@ namespace Vector.Conversions.Conversions
             {
                 if(value == 0) return;
                 // Test whether the value given in parameter covers all bits of the BitLength range
-                ulong tmp = value | ((ulong)0xFFFFFFFFFFFFFFFF) << mBitLength; 
+                ulong tmp = value | (mBitLength < 64 ? ((ulong)0xFFFFFFFFFFFFFFFF) << mBitLength : 0); 
                 mBitMask = (tmp != 0xFFFFFFFFFFFFFFFF) ? value : 0;
             }
         }

@@ -128,7 +128,11 @@ namespace Vector.Conversions.Conversions
                 if (len % 2 != 0)
                     return InternalUtils.Error(out convResult, Level.Error, Validity.IncorrectInputFormat, ValidityDetail.ByteStreamProcessingFailure);
                 if (len != 0)
-                    ByteArrUtil.Swab(stream.GetBytes);
+                {
+                    byte[] rawBytes = stream.GetBytes;
+                    ByteArrUtil.Swab(rawBytes);
+                    stream.SetBytes(rawBytes);
+                }
             }
             if(!AddLeadSizeInfo(ref stream, out convResult))
             {
@@ -159,6 +163,7 @@ namespace Vector.Conversions.Conversions
                     return false;
                 byte[] coded = stream.GetBytes;
                 ByteArrUtil.Swab(coded);
+                stream.SetBytes(coded);
             }
             return true;
         }

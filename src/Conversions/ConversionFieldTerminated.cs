@@ -154,10 +154,10 @@ namespace Vector.Conversions.Conversions
                     return false;
                 }
 
-                // The swap works on the array returned by the stream, so the stream is changed in
-                // place.
+                // The swap works on a copy of the bytes, which then replaces the stream's content.
                 byte[] rawBytes = stream.GetBytes;
                 ByteArrUtil.Swab(rawBytes);
+                stream.SetBytes(rawBytes);
             }
 
             // check raw value
@@ -241,6 +241,7 @@ namespace Vector.Conversions.Conversions
                     // The swap is done on the cropped coded bytes, so the terminator is never part
                     // of what is swapped.
                     ByteArrUtil.Swab(bytes);
+                    stream.SetBytes(bytes);
                 }
             }
 

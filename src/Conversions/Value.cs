@@ -2040,7 +2040,7 @@ namespace Vector.Conversions.Conversions
         private bool SetUintsFromValue(string value)
         {
             mUints = new ByteStream();
-            if (DisplayFormat == DisplayFormat.x)
+            if (DisplayFormat == DisplayFormat.x || DisplayFormat == DisplayFormat.n)
             {
                 // get input from value
                 if (value.Contains(" ") && !value.Contains("0x"))
@@ -2103,7 +2103,7 @@ namespace Vector.Conversions.Conversions
             }
             else
             {
-                // Formats other than x, d and HexNoPrefix leave no byte data and report failure.
+                // Formats other than n, x, d and HexNoPrefix leave no byte data and report failure.
                 // GetField on such a Value would then find mUints null.
                 mUints = null;
                 return false;

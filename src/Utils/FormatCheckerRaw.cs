@@ -78,7 +78,7 @@ namespace Vector.Conversions.Utils
             int leadSizeBits = conversion.LeadSizeBits;
             // Start bit of the size field within the first byte; e.g. 12 lead bits start at bit 3,
             // the remainder at the top byte.
-            int startPos = 7 - (leadSizeBits % 8);
+            int startPos = (leadSizeBits - 1) % 8;
             if (ByteStreamUtil.SubByteStream(leadingByteStream, 0, startPos, leadSizeBits) == false)
             {
                 InternalUtils.Error(out mConvResult, Level.Error, Validity.IncorrectInputFormat, ValidityDetail.LeadingLengthInfoInvalid);
