@@ -252,8 +252,8 @@ namespace Vector.Conversions.ByteStreams
                 foreach ( var bs in byteStrings ) {
                     var bStr= bs;
                     
-                    bStr= bStr.Replace( "0x", string.Empty );
                     bStr= bStr.Replace( "[0x]", string.Empty );                 
+                    bStr= bStr.Replace( "0x", string.Empty );
                     if( bStr.Length < 1 ) {
                         return false;
                     }

@@ -163,10 +163,11 @@ namespace Vector.Conversions.ByteStreams
                                 carry = false;
                                 --lowNibble;
                             }
-                            // decrement high nibble that has a carry
+                            // decrement high nibble that has a carry; the low nibble becomes 9
                             else if ( highNibble > 0 ) {
                                 carry = false;
                                 --highNibble;
+                                lowNibble = 9;
                             }
                             // if both nibbles are 0 than for the case of a carry wrap to all 9's 
                             else {

@@ -265,9 +265,9 @@ namespace Vector.Conversions.Utils
 			}
 			// convert a 0x0f0f0f0f into a 0x09090909
 			UInt32 data = 0x0f0f0f0f;
-			// Only the low nibble of each byte carries a digit; for 16 bits, 0x0F0F & 0x09090909
-			// gives 0x0909.
-			data >>= 32 - maxBitLength;
+			// Only the low nibble of each byte carries a digit; the pattern is masked to the bit
+			// length, so 16 bits give 0x0909 and 12 bits 0x909.
+			data &= (UInt32)((1UL << maxBitLength) - 1);
 			maxValue = 0x09090909 & data;
 			return true;
 		}

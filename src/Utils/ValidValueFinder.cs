@@ -186,7 +186,9 @@ namespace Vector.Conversions.Utils
                     return InternalUtils.Error(out convResult, Level.Error, Validity.IncorrectInputFormat, ValidityDetail.ComputationFailed);
                 }
 
-                mCurCodedLower = mTmpLower;
+                // A zero-length minimum comes back as null; the field search takes it as an empty
+                // lower limit.
+                mCurCodedLower = mTmpLower ?? new CodedByteStream();
             }
 
             convResult = null;
@@ -283,6 +285,7 @@ namespace Vector.Conversions.Utils
                         // stays printable.
                         bytesValue[i] = (byte)((rawEncoding == Encoding.asc) ? ' ' : 0);
                     }
+                    nextValue = new CodedByteStream(bytesValue);
 
                     if (nextValue <= mCurCodedUpper)
                     {
@@ -484,13 +487,14 @@ namespace Vector.Conversions.Utils
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
                     continue;// OK, out of range
 
-                // The arithmetic + 1 is applied to the converted integer; it does not carry in
-                // decimal digits.
-                newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
+                // The step past an included upper limit is made in decimal digits, so 0x19 gives
+                // 0x20 (bcd) and 01 09 gives 02 00 (bcdu).
+                ByteStreamUtil.Convert(interValUpperInt, out validValue);
+                if (interBoundary == IntervalBoundary.Closed)
+                    validValue = validValue.GetNextCodedByteStream(Conversion.RawEncoding);
+                ByteStreamUtil.Convert(validValue, out newValue);
                 if (newValue > convMax)
                     continue;// Impossible, out of range
-
-                ByteStreamUtil.Convert(newValue, out validValue);
 
                 if (IsInRangeExclusion(validValue) == null)
                 {
@@ -843,7 +847,8 @@ namespace Vector.Conversions.Utils
                 validValue = null;
                 return false;
             }
-            int precision = asAtom.Precision;
+            // A negative precision is "not set" and means 6 decimals.
+            int precision = asAtom.Precision >= 0 ? asAtom.Precision : 6;
             float epsilon = (float)Math.Pow(10.0, -precision);// Not formal, but OK
 
             I2PIntervalTree rangeExclusions = Conversion.RangeExclusions;
@@ -917,7 +922,7 @@ namespace Vector.Conversions.Utils
                 validValue = null;
                 return false;
             }
-            int precision = asAtom.Precision;
+            int precision = asAtom.Precision >= 0 ? asAtom.Precision : 6;
             double epsilon = Math.Pow(10.0, -precision);// Not formal, but OK
 
             I2PIntervalTree rangeExclusions = Conversion.RangeExclusions;
@@ -1043,14 +1048,14 @@ namespace Vector.Conversions.Utils
         }
 
         /// <summary>
-        /// Unlike the other steppers, this always writes ioByte and returns true once the result
-        /// exceeds 9, which ends the carry loop. Example: 0x05 becomes 0x06 and returns false, so
-        /// the loop goes on and the caller resets the byte.
+        /// Steps an unpacked BCD byte by one. Returns true while the result is still a digit;
+        /// past 9 it returns false so the caller carries and resets the byte. Example: 0x05
+        /// becomes 0x06 and returns true.
         /// </summary>
         private bool GetNextByteBcdU(ref byte ioByte)
         {
             ioByte = (byte)(ioByte + 1);
-            return (ioByte > (byte)0x09);
+            return (ioByte <= (byte)0x09);
         }
     }
 }
