@@ -47,7 +47,7 @@ namespace Vector.Conversions.Tests
             Assert.True(magnitude.GetCodedByteStream(-7.5, out mCoded, out mResult));
             Assert.Equal(Coded("8F"), mCoded);
 
-            var complement = Atom(8, Encoding.sgn1c, Encoding.sgn);
+            var complement = Atom(8, Encoding.sgn1c, Encoding.sgn1c);
             complement.Add(Identical(complement));
             Assert.True(complement.GetCodedByteStream(-5.0, out mCoded, out mResult));
             Assert.Equal(Coded("FA"), mCoded);
@@ -87,19 +87,20 @@ namespace Vector.Conversions.Tests
         [Fact]
         public void Bcd_LimitsAreDecimal()
         {
-            var bcd = Atom(32, Encoding.bcd, Encoding.bcd);
-            bcd.Add(Identical(bcd));
+            var bcd = Atom(32, Encoding.bcd, Encoding.dbl);
+            bcd.Add(Linear(bcd, 0, 1, null, null));
             Assert.True(bcd.GetCodedByteStream(99999999.0, out mCoded, out mResult));
             Assert.Equal(Coded("99 99 99 99"), mCoded);
             Assert.False(bcd.GetCodedByteStream(2576980377.0, out mCoded, out mResult));
             Assert.Equal(Validity.OverFlow, mResult.Validity);
+            Assert.Equal(ValidityDetail.ComputationFailed, mResult.ValidityDetail);
 
-            var unpacked = Atom(32, Encoding.bcdu, Encoding.bcdu);
-            unpacked.Add(Identical(unpacked));
+            var unpacked = Atom(32, Encoding.bcdu, Encoding.dbl);
+            unpacked.Add(Linear(unpacked, 0, 1, null, null));
             Assert.True(unpacked.GetCodedByteStream(9999.0, out mCoded, out mResult));
             Assert.Equal(Coded("09 09 09 09"), mCoded);
             Assert.False(unpacked.GetCodedByteStream(10000.0, out mCoded, out mResult));
-            Assert.Equal(Validity.OverFlow, mResult.Validity);
+            Assert.Equal(ValidityDetail.ComputationFailed, mResult.ValidityDetail);
         }
 
         [Fact]
