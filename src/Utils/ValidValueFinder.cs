@@ -441,8 +441,8 @@ namespace Vector.Conversions.Utils
         }
 
         /// <summary>
-        /// Treats BCD limits the same way as uint values. Here the stream is checked against the
-        /// exclusions before trimming, and trimmed only once it is accepted.
+        /// Compares BCD limits as uint values but steps in decimal digits. Here the stream is checked
+        /// against the exclusions before trimming, and trimmed only once it is accepted.
         /// </summary>
         private bool CheckIntervalBcd(out CodedByteStream validValue)
         {
