@@ -35,7 +35,7 @@ namespace Vector.Conversions.Tests
 
             Assert.True(checker.IsValidHexString("0x12 AB", true, true));
             Assert.False(checker.IsValidHexString("0x12 AB", true, false));
-            Assert.False(checker.IsValidHexString("12AB", false, false) == false);
+            Assert.True(checker.IsValidHexString("12AB", false, false));
             Assert.False(checker.IsValidHexString("1", false, false));
         }
 

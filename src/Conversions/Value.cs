@@ -1181,7 +1181,8 @@ namespace Vector.Conversions.Conversions
                 case Encoding.uns64:
                     // The comparison converts ulong.MaxValue to double, which gives 2^64. A double
                     // equal to 2^64 therefore passes this check.
-                    if (value >= 0 && value <= ulong.MaxValue)  // 0 <= double <= max(ulong)
+                    if (!IsUnderflow(value, 0.0, ref convResult) &&
+                        !IsOverflow(value, (double)ulong.MaxValue, ref convResult))  // 0 <= double <= max(ulong)
                     {
                         // CODECHANGE if switch enabled, then round like in other encodings,
                         // else don't round only for signed integers, normal round up unsigned ints
@@ -1190,15 +1191,18 @@ namespace Vector.Conversions.Conversions
                         IsInTolerance(value, (double)mValues.mUint64, out convResult);
                         return true;
                     }
-                    return InternalUtils.Error(out convResult, Level.Error, value < 0 ? Validity.UnderFlow : Validity.OverFlow, ValidityDetail.ComputationFailed);
+                    // else falls through
+                    return false;
                 case Encoding.sgn64:
-                    if (value >= Int64.MinValue && value <= Int64.MaxValue)
+                    if (!IsOverflow(value, (double)Int64.MaxValue, ref convResult) &&
+                        !IsUnderflow(value, (double)Int64.MinValue, ref convResult))
                     {
                         mValues.mInt64 = (long)(Math.Round(value));
                         IsInTolerance(value, (double)mValues.mInt64, out convResult);
                         return true;
                     }
-                    return InternalUtils.Error(out convResult, Level.Error, value < 0 ? Validity.UnderFlow : Validity.OverFlow, ValidityDetail.ComputationFailed);
+                    // else falls through
+                    return false;
                 case Encoding.bcd64:
                     // Only the lower bound is checked here before rounding.
                     if (!IsUnderflow(value, DOUBLE_NEAR_NULL, ref convResult) )
