@@ -206,6 +206,12 @@ namespace Vector.Conversions.Tests
             var p16 = new I2PIntervalDtc(Atom(16, Encoding.uns, Encoding.uns), 0xC123, "");
             Assert.Equal("U0123", p16.SAECode);
             Assert.Equal(string.Empty, new I2PIntervalDtc(Atom(12, Encoding.uns, Encoding.uns), 0x123, "").SAECode);
+
+            var wide = Atom(32, Encoding.uns, Encoding.uns);
+            wide.Add(new I2PIntervalDtc(wide, 0xC0001234, "Bus off") { LowerUpper = Coded("C0 00 12 34") });
+            long number;
+            Assert.True(wide.GetPhysicalValue(Coded("C0 00 12 34"), out number, out mResult));
+            Assert.Equal(0xC0001234L, number);
         }
     }
 }

@@ -430,9 +430,7 @@ namespace Vector.Conversions.Intervals {
             return true;
         }
         public override bool GetPhysicalValue(Vector.Conversions.ByteStreams.CodedByteStream coded, out long value, out Vector.Conversions.Conversions.ConvResult convResult) {
-            // The cast goes through int, so a DtcNumber above int.MaxValue becomes negative here,
-            // for example 0x80000000 gives -2147483648. The ulong overload does not do this.
-            value = (int)DtcNumber;
+            value = DtcNumber;
             convResult = null;
             return true;
         }
