@@ -82,6 +82,11 @@ namespace Vector.Conversions.Tests
             short64.Add(Identical(short64));
             Assert.True(short64.GetCodedByteStream(5.0, out mCoded, out mResult));
             Assert.Equal(Coded("00 00 00 00 05"), mCoded);
+
+            var value64 = Atom(8, Encoding.uns, Encoding.uns64);
+            value64.Add(new I2PIntervalValue(value64, 7u) { LowerUpper = Coded("03") });
+            Assert.True(value64.GetCodedByteStream(7ul, out mCoded, out mResult));
+            Assert.Equal(Coded("03"), mCoded);
         }
 
         [Fact]

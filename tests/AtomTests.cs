@@ -124,6 +124,12 @@ namespace Vector.Conversions.Tests
             CodedByteStream coded;
             Assert.True(atom.GetCodedByteStream("Low", out coded, out mResult));
             Assert.Equal(Coded("06"), coded);
+
+            var value = Atom(8, Encoding.uns, Encoding.uns);
+            value.Add(new I2PIntervalValue(value, 5u) { LowerLimit = Coded("10"), UpperLimit = Coded("12") });
+            value.AddRangeExclusion(new I2PIntervalExclusion(value, Validity.NotAvailable, "n/a") { LowerUpper = Coded("10") });
+            Assert.True(value.GetCodedByteStream(5u, out coded, out mResult));
+            Assert.Equal(Coded("11"), coded);
         }
 
         [Fact]

@@ -255,6 +255,16 @@ namespace Vector.Conversions.Intervals
 
             /// Is the value equal to the input?
             if (!isEqual) return false;
+            return GetCodedByteStream(out coded, out convResult);
+        }
+
+        /// <summary>
+        /// Computes the coded byte stream of the matched value for the text and numeric overloads.
+        /// </summary>
+        private bool GetCodedByteStream(out CodedByteStream coded, out ConvResult convResult)
+        {
+            coded = null;
+            convResult = null;
 
             // A precomputed inverse takes priority. The value finder only runs when none is set.
             if (InverseValue != null)
@@ -281,8 +291,8 @@ namespace Vector.Conversions.Intervals
         /// </summary>
         public override bool GetCodedByteStream(uint value, out CodedByteStream coded, out ConvResult convResult)
         {
-            // Every numeric overload funnels through one double-based helper. Unlike the text
-            // path, it returns LowerLimit and never consults InverseValue or ValidValueFinder.
+            // Every numeric overload funnels through one double-based helper, which ends as the
+            // text path does.
             return GetCodedByteStream_T(value, out coded, out convResult);
         }
 
@@ -330,8 +340,8 @@ namespace Vector.Conversions.Intervals
         #endregion
 
         /// <summary>
-        /// The helper returns false with both outputs null on a mismatch, coded = LowerLimit on a
-        /// match, and an UndefinedRange error when no lower limit is set.
+        /// The helper returns false with both outputs null on a mismatch, and on a match the
+        /// coded byte stream that the text path computes.
         /// </summary>
         private bool GetCodedByteStream_T(double value, out CodedByteStream coded, out ConvResult convResult)
         {
@@ -340,23 +350,13 @@ namespace Vector.Conversions.Intervals
 
             /// Check whether the value is equal to the input value.
             if (!ValueIsEqual(value)) return false;
-
-            /// Return the lower limit if it is defined.
-            if (LowerLimit != null)
-            {
-                // For a single-value interval, the lower limit alone identifies the coded bytes.
-                coded = LowerLimit;
-                return true;
-            }
-
-            /// The lower bound is undefined.
-            return InternalUtils.Error(out convResult, Level.Error, Validity.UndefinedRange, ValidityDetail.InverseComputationNotAllowed);
+            return GetCodedByteStream(out coded, out convResult);
         }
 
         /// <summary>
         /// This compares the input with the stored value in the storage type of the encoding.
-        /// Encodings that are not listed, including uns64, bcd64 and sgn64, always compare as
-        /// unequal, so for them the numeric GetCodedByteStream overloads always return false.
+        /// Encodings that are not listed always compare as unequal, so for them the numeric
+        /// GetCodedByteStream overloads always return false.
         /// </summary>
         private bool ValueIsEqual(double iValue)
         {
@@ -368,6 +368,10 @@ namespace Vector.Conversions.Intervals
                     uint iValueUInt;
                     // The cast to uint drops the fraction, so an input of 3.7 matches a stored 3.
                     return (mPhysValue.Get(out iValueUInt) && (iValueUInt == (uint)iValue));
+                case Encoding.uns64:
+                case Encoding.bcd64:
+                    ulong iValueULng;
+                    return (mPhysValue.Get(out iValueULng) && (iValueULng == (ulong)iValue));
                 case Encoding.sgn:
                 case Encoding.sgn1c:
                 case Encoding.sgnSm:
@@ -375,6 +379,9 @@ namespace Vector.Conversions.Intervals
                     // The cast to int drops the fraction toward zero, so an input of -2.9 matches
                     // a stored -2.
                     return (mPhysValue.Get(out iValueInt) && (iValueInt == (int)iValue));
+                case Encoding.sgn64:
+                    long iValueLng;
+                    return (mPhysValue.Get(out iValueLng) && (iValueLng == (long)iValue));
                 case Encoding.fp:
                     float iValueFlt;
                     // The input is narrowed to float first, so it is compared at float precision.
