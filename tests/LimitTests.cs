@@ -99,8 +99,24 @@ namespace Vector.Conversions.Tests
 
             var text = new ConversionFieldNoSizeInfo { RawEncoding = Encoding.asc, PhysicalEncoding = Encoding.asc, MinBitLength = 16, MaxBitLength = 16 };
             Assert.Equal(Coded("41 46"), EncodeAfterExclusion(text, "41 41", "41 5A", "41 45"));
+            var carry = new ConversionFieldNoSizeInfo { RawEncoding = Encoding.asc, PhysicalEncoding = Encoding.asc, MinBitLength = 16, MaxBitLength = 16 };
+            Assert.Equal(Coded("42 20"), EncodeAfterExclusion(carry, "41 41", "42 50", "41 FF"));
             var digits = new ConversionFieldNoSizeInfo { RawEncoding = Encoding.bcdu, PhysicalEncoding = Encoding.asc, MinBitLength = 16, MaxBitLength = 16 };
             Assert.Equal(Coded("01 06"), EncodeAfterExclusion(digits, "01 00", "01 09", "01 05"));
+        }
+
+        [Fact]
+        public void ValidValueSearch_NoValueAboveAnExclusionOpenUpward()
+        {
+            var atom = Atom(8, Encoding.uns, Encoding.asc);
+            atom.Add(new I2PIntervalText(atom, "Mid") { LowerLimit = Coded("06"), UpperLimit = Coded("0A") });
+            atom.AddRangeExclusion(new I2PIntervalExclusion(atom, Validity.NotAvailable, "hi") { LowerLimit = Coded("05") });
+            Assert.False(atom.GetCodedByteStream("Mid", out mCoded, out mResult));
+            Assert.Equal(Coded("06"), mCoded);
+            Assert.Equal(Level.Warning, mResult.Level);
+            Assert.Equal(Validity.NotAvailable, mResult.Validity);
+            Assert.Equal(ValidityDetail.ValueInRangeExclusion, mResult.ValidityDetail);
+            Assert.Equal("hi", mResult.AssignedText);
         }
 
         [Fact]

@@ -262,14 +262,13 @@ namespace Vector.Conversions.Utils
                 bytesValue = nextValue.GetBytes;
 
                 maxIndex = nextValue.Length - 1;
-                // Streams of a single byte are never incremented, because the loop stops before
-                // index 0.
-                if (maxIndex >= 1)
+                if (maxIndex >= 0)
                 {
                     // Walks from the last byte toward the front. A byte that can step up ends the
                     // carry; a byte that overflows is reset to the fill value and the carry moves
                     // to the previous byte. Example for uns: 01 FF becomes 02 00.
-                    for (int i = maxIndex; i > 0; i--)
+                    int i;
+                    for (i = maxIndex; i >= 0; i--)
                     {
                         if (((rawEncoding == Encoding.bcd) && GetNextByteBcd(ref bytesValue[i]))
                         ||   ((rawEncoding == Encoding.bcdu) && GetNextByteBcdU(ref bytesValue[i]))
@@ -285,6 +284,9 @@ namespace Vector.Conversions.Utils
                         // stays printable.
                         bytesValue[i] = (byte)((rawEncoding == Encoding.asc) ? ' ' : 0);
                     }
+                    // Every byte rolled over, so no value above this exclusion can be built.
+                    if (i < 0)
+                        continue;
                     nextValue = new CodedByteStream(bytesValue);
 
                     if (nextValue <= mCurCodedUpper)
@@ -340,9 +342,12 @@ namespace Vector.Conversions.Utils
                 interBoundary = inter.UpperLimitBoundary;
                 interValLower = inter.LowerLimit;
                 interValUpper = inter.UpperLimit;
+                // An exclusion with no upper limit is open upward, so no value above it can be
+                // built; stepping past the type's maximum would wrap to its minimum.
+                if (interValUpper == null)
+                    continue;
 
-                // A missing exclusion limit stands for an open end and takes the extreme value of
-                // the type.
+                // A missing lower limit stands for an open end and takes the minimum of the type.
                 interValLowerInt = UInt32.MinValue;
                 interValUpperInt = UInt32.MaxValue;
                 if (interValLower != null)
@@ -408,6 +413,8 @@ namespace Vector.Conversions.Utils
                 interBoundary = inter.UpperLimitBoundary;
                 interValLower = inter.LowerLimit;
                 interValUpper = inter.UpperLimit;
+                if (interValUpper == null)
+                    continue;// Open upward, no value above it
 
                 interValLowerInt = UInt64.MinValue;
                 interValUpperInt = UInt64.MaxValue;
@@ -471,6 +478,8 @@ namespace Vector.Conversions.Utils
                 interBoundary = inter.UpperLimitBoundary;
                 interValLower = inter.LowerLimit;
                 interValUpper = inter.UpperLimit;
+                if (interValUpper == null)
+                    continue;// Open upward, no value above it
 
                 interValLowerInt = UInt32.MinValue;
                 interValUpperInt = UInt32.MaxValue;
@@ -537,6 +546,8 @@ namespace Vector.Conversions.Utils
                 interBoundary = inter.UpperLimitBoundary;
                 interValLower = inter.LowerLimit;
                 interValUpper = inter.UpperLimit;
+                if (interValUpper == null)
+                    continue;// Open upward, no value above it
 
                 interValLowerInt = UInt64.MinValue;
                 interValUpperInt = UInt64.MaxValue;
@@ -600,6 +611,8 @@ namespace Vector.Conversions.Utils
                 interBoundary = inter.UpperLimitBoundary;
                 interValLower = inter.LowerLimit;
                 interValUpper = inter.UpperLimit;
+                if (interValUpper == null)
+                    continue;// Open upward, no value above it
 
                 interValLowerInt = Int32.MinValue;
                 interValUpperInt = Int32.MaxValue;
@@ -663,6 +676,8 @@ namespace Vector.Conversions.Utils
                 interBoundary = inter.UpperLimitBoundary;
                 interValLower = inter.LowerLimit;
                 interValUpper = inter.UpperLimit;
+                if (interValUpper == null)
+                    continue;// Open upward, no value above it
 
                 interValLowerInt = Int32.MinValue + 1;
                 interValUpperInt = Int32.MaxValue;
@@ -726,6 +741,8 @@ namespace Vector.Conversions.Utils
                 interBoundary = inter.UpperLimitBoundary;
                 interValLower = inter.LowerLimit;
                 interValUpper = inter.UpperLimit;
+                if (interValUpper == null)
+                    continue;// Open upward, no value above it
 
                 interValLowerInt = Int32.MinValue + 1;
                 interValUpperInt = Int32.MaxValue;
@@ -789,6 +806,8 @@ namespace Vector.Conversions.Utils
                 interBoundary = inter.UpperLimitBoundary;
                 interValLower = inter.LowerLimit;
                 interValUpper = inter.UpperLimit;
+                if (interValUpper == null)
+                    continue;// Open upward, no value above it
 
                 interValLowerInt = Int64.MinValue;
                 interValUpperInt = Int64.MaxValue;
