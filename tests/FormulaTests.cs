@@ -93,6 +93,15 @@ namespace Vector.Conversions.Tests
             SyntaxStatus status;
             Assert.Null(Formula.Formula.CreateFormula(formula, out status));
             Assert.Equal(expected, status);
+
+            var atom = Atom(8, Encoding.uns, Encoding.dbl);
+            var compu = new CompuMethodFormula(atom, formula, true);
+            atom.Add(new I2PIntervalComputation(atom, compu, null) { LowerLimit = Coded("00"), UpperLimit = Coded("FF") });
+            double value;
+            ConvResult result;
+            Assert.False(atom.GetPhysicalValue(Coded("03"), out value, out result));
+            Assert.Equal(Level.Error, result.Level);
+            Assert.Equal(ValidityDetail.ComputationFailed, result.ValidityDetail);
         }
     }
 }

@@ -11,8 +11,8 @@ namespace Vector.Conversions.CompuMethods
     public class CompuMethodFormula : CompuMethod, ICompuMethodFormula
     {
         /// <summary>
-        /// The formula is built once here, so a malformed string shows up at construction, not at
-        /// conversion.
+        /// The formula is built once here. A malformed string leaves no formula, and every conversion
+        /// through it then fails with ComputationFailed.
         /// </summary>
         public CompuMethodFormula(IConversion conversion, string formulaStr, bool isCoded2Phys ) : base( conversion )
         {
@@ -76,6 +76,11 @@ namespace Vector.Conversions.CompuMethods
         /// </summary>
         private bool Calculate(double valueAtom, ref IValue value, out ConvResult convResult)
         {
+            if ( mFormula == null ) {
+                return InternalUtils.Error( out convResult, Conversions.Level.Error,
+                    Validity.Undefined, ValidityDetail.ComputationFailed );
+            }
+
             var result= mFormula.Calc( valueAtom );
             InternalUtils.ResultValid(out convResult);
 
