@@ -349,15 +349,11 @@ namespace Vector.Conversions.Utils
 
                 // A missing lower limit stands for an open end and takes the minimum of the type.
                 interValLowerInt = UInt32.MinValue;
-                interValUpperInt = UInt32.MaxValue;
                 if (interValLower != null)
                 {
                     ByteStreamUtil.Convert(interValLower, out interValLowerInt);
                 }
-                if (interValUpper != null)
-                {
-                    ByteStreamUtil.Convert(interValUpper, out interValUpperInt);
-                }
+                ByteStreamUtil.Convert(interValUpper, out interValUpperInt);
                 if ((interValLowerInt < convMin) && (interValUpperInt < convMin))
                     continue;// OK, out of range
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
@@ -417,15 +413,11 @@ namespace Vector.Conversions.Utils
                     continue;// Open upward, no value above it
 
                 interValLowerInt = UInt64.MinValue;
-                interValUpperInt = UInt64.MaxValue;
                 if (interValLower != null)
                 {
                     ByteStreamUtil.Convert(interValLower, out interValLowerInt);
                 }
-                if (interValUpper != null)
-                {
-                    ByteStreamUtil.Convert(interValUpper, out interValUpperInt);
-                }
+                ByteStreamUtil.Convert(interValUpper, out interValUpperInt);
                 if ((interValLowerInt < convMin) && (interValUpperInt < convMin))
                     continue;// OK, out of range
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
@@ -482,15 +474,11 @@ namespace Vector.Conversions.Utils
                     continue;// Open upward, no value above it
 
                 interValLowerInt = UInt32.MinValue;
-                interValUpperInt = UInt32.MaxValue;
                 if (interValLower != null)
                 {
                     ByteStreamUtil.Convert(interValLower, out interValLowerInt);
                 }
-                if (interValUpper != null)
-                {
-                    ByteStreamUtil.Convert(interValUpper, out interValUpperInt);
-                }
+                ByteStreamUtil.Convert(interValUpper, out interValUpperInt);
                 if ((interValLowerInt < convMin) && (interValUpperInt < convMin))
                     continue;// OK, out of range
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
@@ -550,15 +538,11 @@ namespace Vector.Conversions.Utils
                     continue;// Open upward, no value above it
 
                 interValLowerInt = UInt64.MinValue;
-                interValUpperInt = UInt64.MaxValue;
                 if (interValLower != null)
                 {
                     ByteStreamUtil.Convert(interValLower, out interValLowerInt);
                 }
-                if (interValUpper != null)
-                {
-                    ByteStreamUtil.Convert(interValUpper, out interValUpperInt);
-                }
+                ByteStreamUtil.Convert(interValUpper, out interValUpperInt);
                 if ((interValLowerInt < convMin) && (interValUpperInt < convMin))
                     continue;// OK, out of range
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
@@ -615,15 +599,11 @@ namespace Vector.Conversions.Utils
                     continue;// Open upward, no value above it
 
                 interValLowerInt = Int32.MinValue;
-                interValUpperInt = Int32.MaxValue;
                 if (interValLower != null)
                 {
                     ByteStreamUtil.Convert(interValLower, out interValLowerInt, bitLength);
                 }
-                if (interValUpper != null)
-                {
-                    ByteStreamUtil.Convert(interValUpper, out interValUpperInt, bitLength);
-                }
+                ByteStreamUtil.Convert(interValUpper, out interValUpperInt, bitLength);
                 if ((interValLowerInt < convMin) && (interValUpperInt < convMin))
                     continue;// OK, out of range
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
@@ -680,15 +660,11 @@ namespace Vector.Conversions.Utils
                     continue;// Open upward, no value above it
 
                 interValLowerInt = Int32.MinValue + 1;
-                interValUpperInt = Int32.MaxValue;
                 if (interValLower != null)
                 {
                     ByteStreamUtil.Convert1C(interValLower, out interValLowerInt, bitLength);
                 }
-                if (interValUpper != null)
-                {
-                    ByteStreamUtil.Convert1C(interValUpper, out interValUpperInt, bitLength);
-                }
+                ByteStreamUtil.Convert1C(interValUpper, out interValUpperInt, bitLength);
                 if ((interValLowerInt < convMin) && (interValUpperInt < convMin))
                     continue;// OK, out of range
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
@@ -745,15 +721,11 @@ namespace Vector.Conversions.Utils
                     continue;// Open upward, no value above it
 
                 interValLowerInt = Int32.MinValue + 1;
-                interValUpperInt = Int32.MaxValue;
                 if (interValLower != null)
                 {
                     ByteStreamUtil.ConvertSM(interValLower, out interValLowerInt, bitLength);
                 }
-                if (interValUpper != null)
-                {
-                    ByteStreamUtil.ConvertSM(interValUpper, out interValUpperInt, bitLength);
-                }
+                ByteStreamUtil.ConvertSM(interValUpper, out interValUpperInt, bitLength);
                 if ((interValLowerInt < convMin) && (interValUpperInt < convMin))
                     continue;// OK, out of range
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
@@ -810,15 +782,11 @@ namespace Vector.Conversions.Utils
                     continue;// Open upward, no value above it
 
                 interValLowerInt = Int64.MinValue;
-                interValUpperInt = Int64.MaxValue;
                 if (interValLower != null)
                 {
                     ByteStreamUtil.Convert(interValLower, out interValLowerInt, 64);
                 }
-                if (interValUpper != null)
-                {
-                    ByteStreamUtil.Convert(interValUpper, out interValUpperInt, 64);
-                }
+                ByteStreamUtil.Convert(interValUpper, out interValUpperInt, 64);
                 if ((interValLowerInt < convMin) && (interValUpperInt < convMin))
                     continue;// OK, out of range
                 if ((interValLowerInt > convMax) && (interValUpperInt > convMax))
