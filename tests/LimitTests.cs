@@ -117,6 +117,14 @@ namespace Vector.Conversions.Tests
             Assert.Equal(Validity.NotAvailable, mResult.Validity);
             Assert.Equal(ValidityDetail.ValueInRangeExclusion, mResult.ValidityDetail);
             Assert.Equal("hi", mResult.AssignedText);
+
+            var top = Atom(32, Encoding.uns, Encoding.asc);
+            top.Add(new I2PIntervalText(top, "SNA") { LowerUpper = Coded("FF FF FF FF") });
+            top.Add(new I2PIntervalText(top, "Low") { LowerLimit = Coded("00 00 00 00"), UpperLimit = Coded("00 00 00 10") });
+            top.AddRangeExclusion(new I2PIntervalExclusion(top, Validity.NotAvailable, "sna") { LowerUpper = Coded("FF FF FF FF") });
+            Assert.False(top.GetCodedByteStream("SNA", out mCoded, out mResult));
+            Assert.Equal(Coded("FF FF FF FF"), mCoded);
+            Assert.Equal("sna", mResult.AssignedText);
         }
 
         [Fact]

@@ -360,11 +360,11 @@ namespace Vector.Conversions.Utils
                     continue;// OK, out of range
 
                 // Example: an exclusion [5, 10] whose upper limit is inside it gives 11. If the
-                // limit is outside the exclusion, 10 itself is already valid. The + 1 wraps to 0
-                // at UInt32.MaxValue.
+                // limit is outside the exclusion, 10 itself is already valid. An exclusion that
+                // ends at UInt32.MaxValue has no value above it; its + 1 wraps to 0 and is skipped.
                 newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
-                if (newValue > convMax)
-                    continue;// Impossible, out of range
+                if (newValue > convMax || newValue < interValUpperInt)
+                    continue;// Impossible, out of range or wrapped past the maximum
 
                 ByteStreamUtil.Convert(newValue, out validValue);
                 // Unlike the BCD and signed variants, here the stream is trimmed before it is
@@ -424,8 +424,8 @@ namespace Vector.Conversions.Utils
                     continue;// OK, out of range
 
                 newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
-                if (newValue > convMax)
-                    continue;// Impossible, out of range
+                if (newValue > convMax || newValue < interValUpperInt)
+                    continue;// Impossible, out of range or wrapped past the maximum
 
                 ByteStreamUtil.Convert(newValue, out validValue);
                 StreamConversion.DoTrimByteStream(Conversion, ref validValue);
@@ -566,7 +566,7 @@ namespace Vector.Conversions.Utils
 
         /// <summary>
         /// Signed search using the conversion's bit length for sign extension. The same candidate
-        /// rule applies; the + 1 overflows at Int32.MaxValue.
+        /// rule applies; a + 1 that overflows at Int32.MaxValue is skipped.
         /// </summary>
         private bool CheckIntervalInt(out CodedByteStream validValue, int bitLength)
         {
@@ -610,8 +610,8 @@ namespace Vector.Conversions.Utils
                     continue;// OK, out of range
 
                 newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
-                if (newValue > convMax)
-                    continue;// Impossible, out of range
+                if (newValue > convMax || newValue < interValUpperInt)
+                    continue;// Impossible, out of range or wrapped past the maximum
 
                 ByteStreamUtil.Convert(newValue, out validValue, bitLength);
 
@@ -671,8 +671,8 @@ namespace Vector.Conversions.Utils
                     continue;// OK, out of range
 
                 newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
-                if (newValue > convMax)
-                    continue;// Impossible, out of range
+                if (newValue > convMax || newValue < interValUpperInt)
+                    continue;// Impossible, out of range or wrapped past the maximum
 
                 ByteStreamUtil.Convert1C(newValue, out validValue, bitLength);
 
@@ -732,8 +732,8 @@ namespace Vector.Conversions.Utils
                     continue;// OK, out of range
 
                 newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
-                if (newValue > convMax)
-                    continue;// Impossible, out of range
+                if (newValue > convMax || newValue < interValUpperInt)
+                    continue;// Impossible, out of range or wrapped past the maximum
 
                 ByteStreamUtil.ConvertSM(newValue, out validValue, bitLength);
 
@@ -748,8 +748,8 @@ namespace Vector.Conversions.Utils
         }
 
         /// <summary>
-        /// The 64-bit signed form, always converted with 64 bits. The + 1 overflows at
-        /// Int64.MaxValue.
+        /// The 64-bit signed form, always converted with 64 bits. A + 1 that overflows at
+        /// Int64.MaxValue is skipped.
         /// </summary>
         private bool CheckIntervalInt64(out CodedByteStream validValue)
         {
@@ -793,8 +793,8 @@ namespace Vector.Conversions.Utils
                     continue;// OK, out of range
 
                 newValue = (interBoundary == IntervalBoundary.Closed) ? interValUpperInt + 1 : interValUpperInt;
-                if (newValue > convMax)
-                    continue;// Impossible, out of range
+                if (newValue > convMax || newValue < interValUpperInt)
+                    continue;// Impossible, out of range or wrapped past the maximum
 
                 ByteStreamUtil.Convert(newValue, out validValue, 64);
 
