@@ -85,6 +85,14 @@ namespace Vector.Conversions.Tests
             Assert.Equal(Coded("04"), coded);
             Assert.False(linear.GetCodedByteStream(200.0, out coded, out mResult));
 
+            var twelveBits = Atom(12, Encoding.uns, Encoding.uns);
+            twelveBits.Add(Identical(twelveBits));
+            Assert.True(twelveBits.GetCodedByteStream(4000u, out coded, out mResult));
+            Assert.Equal(Coded("0F A0"), coded);
+            Assert.False(twelveBits.GetCodedByteStream(5000u, out coded, out mResult));
+            Assert.Equal(Validity.OverFlow, mResult.Validity);
+            Assert.Equal(ValidityDetail.StreamTooLong, mResult.ValidityDetail);
+
             var table = new ConversionAtomTextTable { BitLength = 8, RawEncoding = Encoding.uns, PhysicalEncoding = Encoding.asc };
             table.Add("Off", new I2PIntervalText(table, "Off") { LowerUpper = Coded("00") });
             table.Add("On", new I2PIntervalText(table, "On") { LowerUpper = Coded("01") });

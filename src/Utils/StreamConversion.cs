@@ -36,6 +36,16 @@ namespace Vector.Conversions.Utils
       int actByteLength = codedByteStream.Length;
       byte[] data = codedByteStream.GetBytes;
 
+      // For uns and uns64, a set bit above the bit length in the first kept byte is an overflow,
+      // as a non-zero dropped byte is. Example: 13 88 on 12 bits.
+      int unusedBits = neededByteLength * 8 - atom.BitLength;
+      if ((encoding == Conversions.Encoding.uns || encoding == Conversions.Encoding.uns64) && unusedBits > 0
+          && actByteLength >= neededByteLength && (data[actByteLength - neededByteLength] >> (8 - unusedBits)) != 0)
+      {
+        return InternalUtils.Error(out convResult, Conversions.Level.Error, Conversions.Validity.OverFlow,
+                                   Conversions.ValidityDetail.StreamTooLong);
+      }
+
       if (actByteLength == neededByteLength)
       {
         return true;
