@@ -34,6 +34,13 @@ namespace Vector.Conversions.Tests
             atom.Add(new P2IIntervalComputation(atom, codedToPhysOnly, codedToPhysOnly) { LowerLimit = 0, UpperLimit = 100 });
             Assert.False(atom.GetCodedByteStream(20.0, out mCoded, out mResult));
             Assert.Equal(ValidityDetail.InverseComputationNotAllowed, mResult.ValidityDetail);
+
+            var constant = Atom(8, Encoding.uns, Encoding.dbl);
+            constant.Add(Linear(constant, 5, 0, "0A", "14"));
+            Assert.True(constant.GetCodedByteStream(5.0, out mCoded, out mResult));
+            Assert.Equal(Coded("0A"), mCoded);
+            Assert.False(constant.GetCodedByteStream(6.0, out mCoded, out mResult));
+            Assert.Equal(Validity.DivisionByZero, mResult.Validity);
         }
 
         [Fact]

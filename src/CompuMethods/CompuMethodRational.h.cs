@@ -87,10 +87,16 @@ namespace Vector.Conversions.CompuMethods
 		private bool CalculateP2I(double value, ref IValue codedValue, out ConvResult convResult)
 		{
 			double retVal = 0;
-			return (
-				   mComputePhysToInternal(value, ref retVal, out convResult)
-				&& codedValue.Set(retVal, ref convResult)
-				);
+			// The DivisionByZero result of a constant method's inverse is kept through Set, which
+			// replaces the result for the integer encodings, so the caller can search a value.
+			if (!mComputePhysToInternal(value, ref retVal, out convResult))
+				return false;
+			ConvResult computeResult = convResult;
+			if (!codedValue.Set(retVal, ref convResult))
+				return false;
+			if (computeResult != null && computeResult.Validity == Validity.DivisionByZero)
+				convResult = computeResult;
+			return true;
 		}
 
 		private bool Compute1(double value, ref double resultValue, out ConvResult convResult)
