@@ -93,6 +93,13 @@ namespace Vector.Conversions.Tests
             Assert.Equal(Validity.OverFlow, mResult.Validity);
             Assert.Equal(ValidityDetail.StreamTooLong, mResult.ValidityDetail);
 
+            var reserved = Atom(8, Encoding.uns, Encoding.uns);
+            reserved.ReserveCodedRanges(1);
+            reserved.ReservePhysRanges(0);
+            reserved.Add(Identical(reserved));
+            Assert.True(reserved.GetCodedByteStream(16u, out coded, out mResult));
+            Assert.Equal(Coded("10"), coded);
+
             var table = new ConversionAtomTextTable { BitLength = 8, RawEncoding = Encoding.uns, PhysicalEncoding = Encoding.asc };
             table.Add("Off", new I2PIntervalText(table, "Off") { LowerUpper = Coded("00") });
             table.Add("On", new I2PIntervalText(table, "On") { LowerUpper = Coded("01") });

@@ -71,8 +71,9 @@ namespace Vector.Conversions.Utils
 			stream = null;
 			interval = null;
 			// Physical ranges take priority: when both lists are set, the coded ranges are never
-			// consulted for this direction.
-			if (mValidPhysRanges != null)
+			// consulted for this direction. An empty physical list is treated like a missing one,
+			// as GetPhysHelper treats an empty coded tree.
+			if (mValidPhysRanges != null && mValidPhysRanges.Count > 0)
 				return GetCodedByteStream_Phys2Internal(value, out stream, out convResult, out interval);
 			if (mValidCodedRanges != null)
 				return GetCodedByteStream_Internal2Phys(value, out stream, out convResult, out interval);
