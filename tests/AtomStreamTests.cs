@@ -1,5 +1,6 @@
 using Vector.Conversions.ByteStreams;
 using Vector.Conversions.Conversions;
+using Vector.Conversions.Utils;
 using Xunit;
 using static Vector.Conversions.Tests.Build;
 
@@ -49,6 +50,11 @@ namespace Vector.Conversions.Tests
             Assert.True(unsigned12.GetRawByteStream(Coded("0A BC"), out mRaw, out mResult));
             Assert.Equal(new RawByteStream("BC 0A"), mRaw);
             Assert.False(unsigned12.GetRawByteStream(Coded("1A BC"), out mRaw, out mResult));
+            Assert.Equal(ValidityDetail.StreamTooLong, mResult.ValidityDetail);
+            var raw = new RawByteStream("BC 0A");
+            Assert.True(FormatChecker.Get.CheckRawStream(unsigned12, raw, out mResult));
+            Assert.Equal(new RawByteStream("BC 0A"), raw);
+            Assert.False(FormatChecker.Get.CheckRawStream(unsigned12, new RawByteStream("BC 1A"), out mResult));
             Assert.Equal(ValidityDetail.StreamTooLong, mResult.ValidityDetail);
 
             var signed12 = Atom(12, Encoding.sgn, Encoding.sgn, false);

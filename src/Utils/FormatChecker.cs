@@ -53,6 +53,13 @@ namespace Vector.Conversions.Utils
       // A fresh checker per call keeps per-check state off the shared singleton, so concurrent
       // calls do not share results.
       FormatCheckerRaw checker = new FormatCheckerRaw(conversion);
+      // The checker reads the high-low layout, so a low-high atom's stream is checked as a
+      // reversed copy; the caller's stream stays as it is.
+      if (conversion.AsAtom != null && !conversion.IsByteOrderHighLow)
+      {
+        raw = new RawByteStream(raw);
+        raw.Reverse();
+      }
       return checker.Check(raw, out convResult);
     }
 
