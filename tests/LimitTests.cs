@@ -70,12 +70,15 @@ namespace Vector.Conversions.Tests
         }
 
         [Fact]
-        public void BcdUnpacked_MaximumForEveryLength()
+        public void Bcd_MaximumForEveryLength()
         {
             bool allOk;
             Assert.Equal(Coded("09"), LimitUtil.Instance.GetMaxStream(Atom(4, Encoding.bcdu, Encoding.uns), out allOk));
             Assert.Equal(Coded("09 09"), LimitUtil.Instance.GetMaxStream(Atom(12, Encoding.bcdu, Encoding.uns), out allOk));
             Assert.Equal(Coded("09 09 09"), LimitUtil.Instance.GetMaxStream(Atom(20, Encoding.bcdu, Encoding.uns), out allOk));
+            Assert.Equal(Coded("07 09"), LimitUtil.Instance.GetMaxStream(Atom(11, Encoding.bcdu, Encoding.uns), out allOk));
+            Assert.Equal(Coded("79"), LimitUtil.Instance.GetMaxStream(Atom(7, Encoding.bcd, Encoding.uns), out allOk));
+            Assert.Equal(Coded("79 99 99 99 99"), LimitUtil.Instance.GetMaxStream(Atom(39, Encoding.bcd64, Encoding.uns), out allOk));
         }
 
         /// <summary>

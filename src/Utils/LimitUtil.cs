@@ -239,11 +239,13 @@ namespace Vector.Conversions.Utils
 			// convert a 0xFF FF FF FF into a 0x99999999
 
 			UInt32 data = uint.MaxValue;
-			// Shifting by 32 - maxBitLength keeps the low maxBitLength bits; for 12 bits, 0xFFF &
-			// 0x99999999 gives 0x999. A maxBitLength of 0 shifts by 32, which C# masks to 0, so
-			// nothing is cleared.
+			// Shifting by 32 - maxBitLength keeps the low maxBitLength bits; each digit is then the
+			// smaller of 9 and its nibble's mask, so 12 bits give 0x999 and 7 bits 0x79. A
+			// maxBitLength of 0 shifts by 32, which C# masks to 0, so nothing is cleared.
 			data >>= 32 - maxBitLength;
-			maxValue = 0x99999999 & data;
+			maxValue = 0;
+			for (int shift = 0; shift < 32; shift += 4)
+				maxValue |= Math.Min(9u, (data >> shift) & 0xF) << shift;
 			return true;
 		}
 
@@ -266,9 +268,12 @@ namespace Vector.Conversions.Utils
 			// convert a 0x0f0f0f0f into a 0x09090909
 			UInt32 data = 0x0f0f0f0f;
 			// Only the low nibble of each byte carries a digit; the pattern is masked to the bit
-			// length, so 16 bits give 0x0909 and 12 bits 0x909.
+			// length and each digit is the smaller of 9 and its nibble's mask, so 16 bits give
+			// 0x0909, 12 bits 0x909 and 11 bits 0x709.
 			data &= (UInt32)((1UL << maxBitLength) - 1);
-			maxValue = 0x09090909 & data;
+			maxValue = 0;
+			for (int shift = 0; shift < 32; shift += 4)
+				maxValue |= Math.Min(9u, (data >> shift) & 0xF) << shift;
 			return true;
 		}
 
@@ -290,10 +295,12 @@ namespace Vector.Conversions.Utils
 			}
 			// convert a 0xFF FF FF FF FF FF FF FF into a 0x9999999999999999
 			UInt64 data = ulong.MaxValue;
-			// Same masking as the 32-bit variant, now in 64 bits; a maxBitLength of 0 shifts by
-			// 64, which C# masks to 0.
+			// Same masking and digits as the 32-bit variant, now in 64 bits; a maxBitLength of 0
+			// shifts by 64, which C# masks to 0.
 			data >>= 64 - maxBitLength;
-			maxValue = 0x9999999999999999 & data;
+			maxValue = 0;
+			for (int shift = 0; shift < 64; shift += 4)
+				maxValue |= Math.Min(9ul, (data >> shift) & 0xF) << shift;
 			return true;
 		}
 
