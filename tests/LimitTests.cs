@@ -67,6 +67,16 @@ namespace Vector.Conversions.Tests
             Assert.Same(infinite, LimitUtil.Instance.FindInterval(Coded("00"), tree, out mResult));
             Assert.Null(LimitUtil.Instance.FindInterval(Coded("30"), tree, out mResult));
             Assert.Equal(Validity.UndefinedRange, mResult.Validity);
+
+            var texts = new ConversionFieldNoSizeInfo { RawEncoding = Encoding.asc, PhysicalEncoding = Encoding.asc, MinBitLength = 8, MaxBitLength = 24, ConversionType = ConversionType.TextTable };
+            texts.Add(new I2PIntervalText(texts, "two") { LowerLimit = Coded("41 41"), UpperLimit = Coded("41 5A") });
+            texts.Add(new I2PIntervalText(texts, "one") { LowerLimit = Coded("41"), UpperLimit = Coded("5A") });
+            texts.Add(new I2PIntervalText(texts, "three") { LowerLimit = Coded("41 41 41"), UpperLimit = Coded("5A 5A 5A") });
+            string text;
+            Assert.True(texts.GetSymbolicValue(Coded("43"), out text, out mResult));
+            Assert.Equal("one", text);
+            Assert.True(texts.GetSymbolicValue(Coded("42 42 42"), out text, out mResult));
+            Assert.Equal("three", text);
         }
 
         [Fact]

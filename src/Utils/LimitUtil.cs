@@ -364,6 +364,7 @@ namespace Vector.Conversions.Utils
 			// Candidates come from the tree and are then checked one at a time; the first one
 			// whose IsInLimits holds wins, so overlap resolves in the order of the list.
 			var list = intervalTree.FindIntervals(coded);
+			ConvResult formatError = null;
 			foreach (II2PInterval limit in list)
 			{
 				ConvResult tmp;
@@ -371,16 +372,21 @@ namespace Vector.Conversions.Utils
 				{
 					return limit;
 				}
-				// A format error ends the search right away, since the same coded data would fail
-				// in every other candidate too.
-				if (tmp != null && tmp.Validity == Validity.IncorrectInputFormat)
+				// The first format error is kept, but the search goes on: candidates whose limits
+				// differ in length may still hold the value.
+				if (formatError == null && tmp != null && tmp.Validity == Validity.IncorrectInputFormat)
 				{
-					convResult = tmp;
-					return null;
+					formatError = tmp;
 				}
 			}
-			// An empty candidate list, or one where no candidate holds the value, both end here as
-			// an undefined range.
+			// When no candidate holds the value, the first format error is returned. Otherwise an
+			// empty candidate list, or one where no candidate holds the value, both end here as an
+			// undefined range.
+			if (formatError != null)
+			{
+				convResult = formatError;
+				return null;
+			}
 			InternalUtils.Error(out convResult, Level.Error, Validity.UndefinedRange, ValidityDetail.NoIntervalDefined);
 			return null;
 		}
