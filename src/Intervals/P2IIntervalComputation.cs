@@ -596,8 +596,8 @@ namespace Vector.Conversions.Intervals
             var conversionAtom = conversion as IConversionAtom;
             var physEncoding = conversion.PhysicalEncoding;
             var format = conversion.DisplayFormat;
-            // Non-atomic conversions fall back to Round behaviour. The second ValuePhys argument
-            // marks the value as belonging to a non-atomic conversion.
+            // Non-atomic conversions fall back to AlwaysRoundUnsignedInts. The second ValuePhys
+            // argument marks the value as belonging to a non-atomic conversion.
             var roundBehavior = conversionAtom != null ? conversionAtom.RoundBehavior : RoundBehavior.AlwaysRoundUnsignedInts;
 
             return new ValuePhys(physEncoding, conversionAtom == null, roundBehavior, format);

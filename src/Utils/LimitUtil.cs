@@ -243,9 +243,7 @@ namespace Vector.Conversions.Utils
 			// smaller of 9 and its nibble's mask, so 12 bits give 0x999 and 7 bits 0x79. A
 			// maxBitLength of 0 shifts by 32, which C# masks to 0, so nothing is cleared.
 			data >>= 32 - maxBitLength;
-			maxValue = 0;
-			for (int shift = 0; shift < 32; shift += 4)
-				maxValue |= Math.Min(9u, (data >> shift) & 0xF) << shift;
+			maxValue = (uint)BcdDigits(data);
 			return true;
 		}
 
@@ -271,9 +269,7 @@ namespace Vector.Conversions.Utils
 			// length and each digit is the smaller of 9 and its nibble's mask, so 16 bits give
 			// 0x0909, 12 bits 0x909 and 11 bits 0x709.
 			data &= (UInt32)((1UL << maxBitLength) - 1);
-			maxValue = 0;
-			for (int shift = 0; shift < 32; shift += 4)
-				maxValue |= Math.Min(9u, (data >> shift) & 0xF) << shift;
+			maxValue = (uint)BcdDigits(data);
 			return true;
 		}
 
@@ -298,10 +294,19 @@ namespace Vector.Conversions.Utils
 			// Same masking and digits as the 32-bit variant, now in 64 bits; a maxBitLength of 0
 			// shifts by 64, which C# masks to 0.
 			data >>= 64 - maxBitLength;
-			maxValue = 0;
-			for (int shift = 0; shift < 64; shift += 4)
-				maxValue |= Math.Min(9ul, (data >> shift) & 0xF) << shift;
+			maxValue = BcdDigits(data);
 			return true;
+		}
+
+		/// <summary>
+		/// Each digit of the result is the smaller of 9 and the matching nibble of the mask.
+		/// </summary>
+		private static ulong BcdDigits(ulong mask)
+		{
+			ulong digits = 0;
+			for (int shift = 0; shift < 64; shift += 4)
+				digits |= Math.Min(9ul, (mask >> shift) & 0xF) << shift;
+			return digits;
 		}
 
 
