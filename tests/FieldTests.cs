@@ -85,6 +85,10 @@ namespace Vector.Conversions.Tests
 
             Assert.False(ten.GetRawByteStream(new CodedByteStream(new byte[11]), out mRaw, out mResult));
             Assert.Equal(ValidityDetail.StreamTooLong, mResult.ValidityDetail);
+
+            var eight = Field(new ConversionFieldLeadSize(8), Encoding.asc, Encoding.asc, 0, 0);
+            Assert.True(eight.GetRawByteStream(new CodedByteStream(new byte[200]), out mRaw, out mResult));
+            Assert.Equal(0xC8, mRaw.GetBytes[0]);
         }
 
         [Fact]

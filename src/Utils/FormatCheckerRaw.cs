@@ -85,10 +85,10 @@ namespace Vector.Conversions.Utils
                 mCheckWasOk = false;
                 return;
             }
-            int npreceeding;
+            uint npreceeding;
             // The size field is read as at most a 32-bit integer giving the count of following
             // bytes.
-            if (ByteStreamUtil.Convert(leadingByteStream, out npreceeding, 32) == false)
+            if (ByteStreamUtil.Convert(leadingByteStream, out npreceeding) == false)
             {
                 InternalUtils.Error(out mConvResult, Level.Error, Validity.IncorrectInputFormat, ValidityDetail.LeadingLengthInfoInvalid);
                 mCheckWasOk = false;
