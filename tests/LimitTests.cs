@@ -29,6 +29,13 @@ namespace Vector.Conversions.Tests
             Assert.False(checker.CheckCodedStream(atom, Coded("BC"), out mResult));
             Assert.Equal(ValidityDetail.StreamTooShort, mResult.ValidityDetail);
 
+            var bcd64 = Atom(40, Encoding.bcd64, Encoding.uns64);
+            Assert.False(checker.CheckRawStream(bcd64, new RawByteStream("12 34 56 78 9A"), out mResult));
+            Assert.Equal(ValidityDetail.ByteStreamProcessingFailure, mResult.ValidityDetail);
+            Assert.False(checker.CheckCodedStream(bcd64, Coded("12 34 56 78 9A"), out mResult));
+            Assert.Equal(ValidityDetail.ByteStreamProcessingFailure, mResult.ValidityDetail);
+            Assert.True(checker.CheckCodedStream(bcd64, Coded("12 34 56 78 90"), out mResult));
+
             Assert.True(checker.IsInRangeExclusion(atom, Coded("0F 10"), out mResult));
             Assert.Equal("reserved", mResult.AssignedText);
             Assert.False(checker.IsInRangeExclusion(atom, Coded("0E FF"), out mResult));

@@ -128,7 +128,7 @@ namespace Vector.Conversions.Utils
             mConversion.Accept(this);
             // BCD digits are checked even after a failed length check; they only change the result
             // on failure.
-            if (mConversion.RawEncoding == Encoding.bcd)
+            if (mConversion.RawEncoding == Encoding.bcd || mConversion.RawEncoding == Encoding.bcd64)
             {
                 CheckBcd(coded);
             }

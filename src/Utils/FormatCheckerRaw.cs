@@ -117,6 +117,7 @@ namespace Vector.Conversions.Utils
                 switch (mConversion.RawEncoding)
                 {
                     case Encoding.bcd:
+                    case Encoding.bcd64:
                         CheckBcd(raw);
                         break;
                     case Encoding.bcdu:
