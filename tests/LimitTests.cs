@@ -58,6 +58,8 @@ namespace Vector.Conversions.Tests
             var field = new ConversionFieldNoSizeInfo { RawEncoding = Encoding.uns, MinBitLength = 8, MaxBitLength = 24 };
             Assert.Equal(Coded("00"), LimitUtil.Instance.GetMinStream(field, out allOk));
             Assert.Equal(Coded("FF FF FF"), LimitUtil.Instance.GetMaxStream(field, out allOk));
+            Assert.Equal(Coded("FF FF FF FF"), LimitUtil.Instance.GetMaxStream(Atom(32, Encoding.asc, Encoding.asc), out allOk));
+            Assert.Equal(Coded("FF FF FF FF"), LimitUtil.Instance.GetMaxStream(Atom(32, Encoding.ucs2, Encoding.ucs2), out allOk));
 
             var atom = Atom(8, Encoding.uns, Encoding.uns);
             var open = Identical(atom, "10", "20");

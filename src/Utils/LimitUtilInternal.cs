@@ -517,18 +517,11 @@ namespace Vector.Conversions.Utils
           break;
         }
 
-        // The largest text atom is one 0xFF byte per character unit.
+        // The largest text atom is 0xFF in every byte of its length.
         case Encoding.asc:
         case Encoding.utf8:
-          mCalculatedStream = new CodedByteStream();
-          mCalculatedStream.Append(0xFF);
-          mLastConvWorked = true;
-          break;
-
         case Encoding.ucs2:
-          mCalculatedStream = new CodedByteStream();
-          mCalculatedStream.Append(0xFF);
-          mCalculatedStream.Append(0xFF);
+          mCalculatedStream = new CodedByteStream((conversion.BitLength + 7) / 8, 0xFF);
           mLastConvWorked = true;
           break;
 
