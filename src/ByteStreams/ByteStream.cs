@@ -339,7 +339,7 @@ namespace Vector.Conversions.ByteStreams
             int iBitOffset= iNumberOfBits % 8;
             int iByteOffset= iNumberOfBits / 8;
 
-            if ( iBitOffset == 0 && iByteOffset == 0 ) {
+            if ( ( iBitOffset == 0 && iByteOffset == 0 ) || Length == 0 ) {
                 return;
             }
 
@@ -386,7 +386,7 @@ namespace Vector.Conversions.ByteStreams
             int iBitOffset= iNumberOfBits % 8;
             int iByteOffset= iNumberOfBits / 8;
 
-            if ( iBitOffset == 0 && iByteOffset == 0 ) {
+            if ( ( iBitOffset == 0 && iByteOffset == 0 ) || Length == 0 ) {
                 return;
             }
 
@@ -448,14 +448,14 @@ namespace Vector.Conversions.ByteStreams
                 return;
             }
 
-            // Writing beyond the end pads the gap; for a byte-aligned write the source is then
-            // simply appended.
+            // Writing beyond the end pads the gap; for a byte-aligned write the source's first
+            // replaceByteLength bytes are then simply appended.
             if (replaceBytePos >= Length) {
                 int lengthToPad= replaceBytePos - Length ;
                 PadEnd(0, lengthToPad);
 
                 if (replaceBitPos == 0 && replaceBitLength % 8 == 0) {
-                    Append(replaceStream);
+                    Append(new ByteStream(replaceStream.GetBytes, replaceByteLength));
                     return;
                 }
             }
