@@ -59,8 +59,8 @@ namespace Vector.Conversions.Utils
                                                             Conversions.ValidityDetail.StreamTooShort);
       }
 
-      // The all-zero reference for the dropped leading bytes; diff must not exceed 8.
-      byte[] compBytes = new byte[8];
+      // The all-zero reference for the dropped leading bytes, as long as the stream.
+      byte[] compBytes = new byte[actByteLength];
 
       Conversions.Validity validity = Conversions.Validity.Valid;
 
@@ -74,8 +74,7 @@ namespace Vector.Conversions.Utils
           case Conversions.Encoding.sgn1c:
           case Conversions.Encoding.sgnSm:
           case Conversions.Encoding.sgn64:
-            byte[] compBytesSigned = new byte[] {0xFF, 0xFF, 0xFF, 0xFF,
-                                                 0xFF, 0xFF, 0xFF, 0xFF};
+            byte[] compBytesSigned = new ByteStream(actByteLength, 0xFF).GetBytes;
             // The dropped leading bytes must all be 0x00 or all 0xFF, so the value still fits
             // after trimming.
             bool equalZero = ByteArrUtil.Equals(compBytes, data, diff);
