@@ -77,6 +77,8 @@ namespace Vector.Conversions.Tests
             Assert.Equal(Validity.UnderFlow, mResult.Validity);
             Assert.False(unsigned64.GetCodedByteStream(1e20, out mCoded, out mResult));
             Assert.Equal(Validity.OverFlow, mResult.Validity);
+            Assert.False(unsigned64.GetCodedByteStream(-5.0f, out mCoded, out mResult));
+            Assert.Equal(Validity.OverFlow, mResult.Validity);
 
             var signed64 = Atom(64, Encoding.sgn64, Encoding.sgn64);
             signed64.Add(Identical(signed64));

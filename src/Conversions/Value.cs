@@ -987,21 +987,31 @@ namespace Vector.Conversions.Conversions
                     break;
                 case Encoding.uns64:
                 case Encoding.bcd64:
+                    if (value >= ulong.MinValue && value <= ulong.MaxValue)  // 0 <= float <= max(uint64)
                     {
                         // CODECHANGE if switch enabled, then round like in other encodings,
                         // else don't round only for signed integers, normal round up unsigned ints
                         bool alwaysRoundingForUnsignedInts = RoundBehavior == RoundBehavior.AlwaysRoundUnsignedInts;
-                        // No range check comes first on this path. The RoundBehavior choice and
-                        // the tolerance flag work the same way as for 32-bit unsigned.
+                        // The range test runs first, as for 32-bit unsigned. The RoundBehavior
+                        // choice and the tolerance flag work the same way too.
                         mValues.mUint64 = (ulong)(alwaysRoundingForUnsignedInts ? Math.Round(value) : value);
                         IsInTolerance(value, (float)mValues.mUint64, out convResult);
                         return true;
                     }
+                    // else falls through
+                    validity = Validity.OverFlow;
+                    break;
                 case Encoding.sgn64:
-                    // Signed 64-bit targets are always rounded half to even, the same way as sgn.
-                    mValues.mInt64 = (long)(Math.Round(value));
-                    IsInTolerance(value, (float)mValues.mInt64, out convResult);
-                    return true;
+                    if (value >= long.MinValue && value <= long.MaxValue)  // min(int64) <= float <= max(int64)
+                    {
+                        // Signed 64-bit targets are always rounded half to even, the same way as sgn.
+                        mValues.mInt64 = (long)(Math.Round(value));
+                        IsInTolerance(value, (float)mValues.mInt64, out convResult);
+                        return true;
+                    }
+                    // else falls through
+                    validity = Validity.OverFlow;
+                    break;
             }
             // no conversion possible
             return InternalUtils.Error(out convResult, Level.Error, validity, ValidityDetail.NoDetail);
@@ -1204,8 +1214,9 @@ namespace Vector.Conversions.Conversions
                     // else falls through
                     return false;
                 case Encoding.bcd64:
-                    // Only the lower bound is checked here before rounding.
-                    if (!IsUnderflow(value, DOUBLE_NEAR_NULL, ref convResult) )
+                    // Both bounds are checked before rounding, the upper one as for uns64.
+                    if (!IsUnderflow(value, DOUBLE_NEAR_NULL, ref convResult) &&
+                        !IsOverflow(value, (double)ulong.MaxValue, ref convResult))
                     {
                         mValues.mUint64 = (ulong)(Math.Round(value));
                         IsInTolerance(value, (double)mValues.mUint64, out convResult);
