@@ -54,7 +54,7 @@ namespace Vector.Conversions.Tests
         }
 
         [Fact]
-        public void Ucs2LowHigh_IsSwappedForLeadSizeAndTerminatedFields()
+        public void Ucs2LowHigh_SwappedOddLengthRejectedAndPaddedPerCharacter()
         {
             var terminated = Field(new ConversionFieldTerminated(false, false, 0), Encoding.ucs2, Encoding.ucs2, 0, 80, false);
             Assert.True(terminated.GetCodedByteStream(new RawByteStream("41 00 42 00 00 00"), out mCoded, out mResult));
@@ -69,6 +69,12 @@ namespace Vector.Conversions.Tests
             Assert.Equal(Coded("00 41 00 42"), mCoded);
             Assert.True(leadSize.GetRawByteStream(mCoded, out mRaw, out mResult));
             Assert.Equal(new RawByteStream("04 41 00 42 00"), mRaw);
+
+            var noSize = Field(new ConversionFieldNoSizeInfo(), Encoding.ucs2, Encoding.ucs2, 32, 80, false);
+            Assert.False(noSize.GetRawByteStream(Coded("00 41 00 42 00"), out mRaw, out mResult));
+            Assert.Equal(ValidityDetail.ByteStreamProcessingFailure, mResult.ValidityDetail);
+            Assert.True(noSize.GetCodedByteStream("A", '_', out mCoded, out mResult));
+            Assert.Equal(Coded("00 41 00 5F"), mCoded);
         }
 
         [Fact]

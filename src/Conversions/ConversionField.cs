@@ -156,11 +156,14 @@ namespace Vector.Conversions.Conversions
                 return false;
             }
             // The prefix is removed first, so the swap covers only the text bytes. An odd
-            // remainder returns false and leaves convResult null.
+            // remainder fails.
             if (!IsByteOrderHighLow && RawEncoding == Encoding.ucs2)
             {
                 if (stream.Length % 2 != 0)
-                    return false;
+                {
+                    stream.Clear();
+                    return InternalUtils.Error(out convResult, Level.Error, Validity.IncorrectInputFormat, ValidityDetail.ByteStreamProcessingFailure);
+                }
                 byte[] coded = stream.GetBytes;
                 ByteArrUtil.Swab(coded);
                 stream.SetBytes(coded);
@@ -176,14 +179,16 @@ namespace Vector.Conversions.Conversions
             if (encoding != Encoding.asc && encoding != Encoding.ucs2 && encoding != Encoding.utf8)
                 return;
             // The minimum length is counted in bytes, with the prefix bytes taken off, and the
-            // text is measured in characters. For example, MinBitLength 80 and LeadSizeBits 16
-            // give 10 - 2 = 8 characters.
+            // text is measured in characters of one byte, or two for UCS-2. For example,
+            // MinBitLength 80 and LeadSizeBits 16 give 10 - 2 = 8 characters.
             int minByteLength = (MinBitLength + 7) / 8;
             int leadLenByteLength = (LeadSizeBits + 7) / 8;
             if (minByteLength < leadLenByteLength)
                 return;
             // do padding
             minByteLength -= leadLenByteLength;
+            if (encoding == Encoding.ucs2)
+                minByteLength = (minByteLength + 1) / 2;
 
             int symbLength = symbolicString.Length;
             if (symbLength < minByteLength)

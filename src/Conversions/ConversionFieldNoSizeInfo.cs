@@ -69,8 +69,7 @@ namespace Vector.Conversions.Conversions
         /// </returns>
         public override bool GetRawByteStream(CodedByteStream coded, out RawByteStream stream, out ConvResult convResult)
         {
-            // Outputs are cleared first so every early return leaves stream null; convResult stays
-            // null on the odd-length UCS-2 failure.
+            // Outputs are cleared first so every early return leaves stream null.
             stream = null;
             convResult = null;
 
@@ -113,9 +112,9 @@ namespace Vector.Conversions.Conversions
                 // check for conversion failure
                 if ((lengthOfCoded % 2) != 0) // must be divisible by 2
                 {
-                    // An odd byte count cannot hold whole UCS-2 code units; this fails without
-                    // setting convResult.
-                    return false;
+                    // An odd byte count cannot hold whole UCS-2 code units.
+                    return Utils.InternalUtils.Error(out convResult, Level.Error,
+                        Validity.IncorrectInputFormat, ValidityDetail.ByteStreamProcessingFailure);
                 }
 
                 // The swap works on the array obtained from the coded stream, and the raw stream
@@ -189,8 +188,8 @@ namespace Vector.Conversions.Conversions
                 // check conversion failure
                 if ((lengthOfRaw%2) != 0) // must be divisible by 2
                 {
-                    // Odd-length UCS-2 input fails here with convResult left null.
-                    return false;
+                    return Utils.InternalUtils.Error(out convResult, Level.Error,
+                        Validity.IncorrectInputFormat, ValidityDetail.ByteStreamProcessingFailure);
                 }
                 // Swapping again turns high-low data back into low-high order; applying the swap
                 // twice restores the original.
@@ -227,8 +226,10 @@ namespace Vector.Conversions.Conversions
             }
 
             // Rounds up to whole bytes, e.g. MinBitLength 20 gives 3 characters. One character is
-            // counted per byte, even for UCS-2.
+            // counted per byte, and per two bytes for UCS-2.
             int minByteLength = (MinBitLength + 7) / 8;
+            if (encoding == Encoding.ucs2)
+                minByteLength = (minByteLength + 1) / 2;
 
             int actualLength = symbolicString.Length;
 

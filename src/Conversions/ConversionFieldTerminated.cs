@@ -149,9 +149,8 @@ namespace Vector.Conversions.Conversions
                 // check for conversion failure
                 if ((byteLength%2) != 0) // must be divisible by 2
                 {
-                    // This fails with convResult possibly null, since AddTermination succeeded and
-                    // set it to null.
-                    return false;
+                    return Utils.InternalUtils.Error(out convResult, Level.Error,
+                        Validity.IncorrectInputFormat, ValidityDetail.ByteStreamProcessingFailure);
                 }
 
                 // The swap works on a copy of the bytes, which then replaces the stream's content.
@@ -231,9 +230,10 @@ namespace Vector.Conversions.Conversions
                 // check for conversion failure
                 if ((byteLength % 2) != 0) // must be divisible by 2
                 {
-                    // After cropping, an odd length means a split UCS-2 code unit; this fails
-                    // while stream is already set.
-                    return false;
+                    // After cropping, an odd length means a split UCS-2 code unit.
+                    stream = null;
+                    return Utils.InternalUtils.Error(out convResult, Level.Error,
+                        Validity.IncorrectInputFormat, ValidityDetail.ByteStreamProcessingFailure);
                 }
 
                 if (byteLength != 0 && bytes != null)
@@ -292,8 +292,11 @@ namespace Vector.Conversions.Conversions
                 return;
             }
 
-            // calculate end of minimum value without termination symbol
+            // calculate end of minimum value without termination symbol, in characters of one
+            // byte, or two for UCS-2
             int lengthOfMinimum = (mMinBitLength + 7) / 8 - ((RawEncoding == Encoding.ucs2) ? 2 : 1);
+            if (RawEncoding == Encoding.ucs2)
+                lengthOfMinimum = (lengthOfMinimum + 1) / 2;
 
             // check if padding is necessary
             int actualLength = symbolicString.Length;
