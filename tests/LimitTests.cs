@@ -36,6 +36,13 @@ namespace Vector.Conversions.Tests
             Assert.Equal(ValidityDetail.ByteStreamProcessingFailure, mResult.ValidityDetail);
             Assert.True(checker.CheckCodedStream(bcd64, Coded("12 34 56 78 90"), out mResult));
 
+            var bcdLeadSize = new ConversionFieldLeadSize(8) { RawEncoding = Encoding.bcd, MaxBitLength = 160 };
+            Assert.True(checker.CheckRawStream(bcdLeadSize, new RawByteStream("0A 12 34 56 78 90 12 34 56 78 90"), out mResult));
+            Assert.False(checker.CheckRawStream(bcdLeadSize, new RawByteStream("02 12 3A"), out mResult));
+            Assert.Equal(ValidityDetail.ByteStreamProcessingFailure, mResult.ValidityDetail);
+            var bcdTerminated = new ConversionFieldTerminated(false, false, 0xFF) { RawEncoding = Encoding.bcd, MaxBitLength = 80 };
+            Assert.True(checker.CheckRawStream(bcdTerminated, new RawByteStream("12 34 FF"), out mResult));
+
             Assert.True(checker.IsInRangeExclusion(atom, Coded("0F 10"), out mResult));
             Assert.Equal("reserved", mResult.AssignedText);
             Assert.False(checker.IsInRangeExclusion(atom, Coded("0E FF"), out mResult));

@@ -124,6 +124,7 @@ namespace Vector.Conversions.Utils
         {
             mCodedStream = coded;
             mCheckWasOk = false;
+            mConvResult = null;
             // The visitor sets mCheckWasOk and mConvResult through one of the Visit overloads.
             mConversion.Accept(this);
             // BCD digits are checked even after a failed length check; they only change the result

@@ -53,6 +53,13 @@ namespace Vector.Conversions.Utils
                 }
             // The termination check runs only after the length bounds pass.
             mCheckWasOk = CheckTermination(conversion, mRawStream, ref mConvResult);
+            // The encoding checks read only the bytes before the terminator.
+            int foundPos;
+            if (mCheckWasOk && FindTerminationPosition(conversion, mRawStream, out foundPos))
+            {
+                mRawStream = new RawByteStream(mRawStream);
+                mRawStream.Crop(0, foundPos);
+            }
         }
 
         public void Visit(IConversionFieldLeadSize conversion)
@@ -103,6 +110,9 @@ namespace Vector.Conversions.Utils
                 mCheckWasOk = false;
                 return;
             }
+            // The encoding checks read only the counted bytes after the size field.
+            mRawStream = new RawByteStream(mRawStream);
+            mRawStream.Crop(nLeadingBytes, (int)npreceeding);
             mCheckWasOk = true;
         }
 
@@ -110,24 +120,26 @@ namespace Vector.Conversions.Utils
         {
             mRawStream = raw;
             mCheckWasOk = false;
+            mConvResult = null;
             mConversion.Accept(this);
-            // Encoding checks run only when the structural check passed, unlike the coded checker.
+            // Encoding checks run only when the structural check passed, unlike the coded checker;
+            // they read the stream without a field's size field or terminator.
             if (mCheckWasOk)
             {
                 switch (mConversion.RawEncoding)
                 {
                     case Encoding.bcd:
                     case Encoding.bcd64:
-                        CheckBcd(raw);
+                        CheckBcd(mRawStream);
                         break;
                     case Encoding.bcdu:
-                        CheckBcdU(raw);
+                        CheckBcdU(mRawStream);
                         break;
                     case Encoding.sgn:
                     case Encoding.sgn1c:
                     case Encoding.sgnSm:
                     case Encoding.sgn64:
-                        CheckInt(raw);
+                        CheckInt(mRawStream);
                         break;
                 }
             }
