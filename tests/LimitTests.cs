@@ -132,6 +132,9 @@ namespace Vector.Conversions.Tests
             Assert.Equal(Coded("42 20"), EncodeAfterExclusion(carry, "41 41", "42 50", "41 FF"));
             var digits = new ConversionFieldNoSizeInfo { RawEncoding = Encoding.bcdu, PhysicalEncoding = Encoding.asc, MinBitLength = 16, MaxBitLength = 16 };
             Assert.Equal(Coded("01 06"), EncodeAfterExclusion(digits, "01 00", "01 09", "01 05"));
+            var below = new ConversionFieldNoSizeInfo { RawEncoding = Encoding.asc, PhysicalEncoding = Encoding.asc, MinBitLength = 16, MaxBitLength = 16 };
+            below.AddRangeExclusion(new I2PIntervalExclusion(below, Validity.NotAvailable, "low") { LowerLimit = Coded("30 30"), UpperLimit = Coded("30 35") });
+            Assert.Equal(Coded("41 46"), EncodeAfterExclusion(below, "41 41", "41 5A", "41 45"));
         }
 
         [Fact]

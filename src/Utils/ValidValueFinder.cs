@@ -256,6 +256,10 @@ namespace Vector.Conversions.Utils
                 {
                     if ((interValLower > mCurCodedUpper) && (interValUpper > mCurCodedUpper))
                         continue;
+                    // An exclusion that ends below the lower limit gives no candidate inside the
+                    // interval.
+                    if ((interValLower < mCurCodedLower) && (interValUpper < mCurCodedLower))
+                        continue;
                 }
 
                 nextValue = new CodedByteStream(interValUpper);
