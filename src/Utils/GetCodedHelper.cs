@@ -38,9 +38,8 @@ namespace Vector.Conversions.Utils
 		/// </summary>
 		private CodedByteStream mFirstHit;
 		/// <summary>
-		/// Together with mFirstHit, these hold the first range-exclusion or rounded hit; they are
-		/// never reset, so a second call on the same instance still sees the hit from an earlier
-		/// call.
+		/// Together with mFirstHit, these hold the first range-exclusion or rounded hit of the
+		/// current call; each call starts without one.
 		/// </summary>
 		private ConvResult mFirstResult;
 		private IInterval mFirstInterval;
@@ -70,6 +69,7 @@ namespace Vector.Conversions.Utils
 		{
 			stream = null;
 			interval = null;
+			mFirstHit = null;
 			// Physical ranges take priority: when both lists are set, the coded ranges are never
 			// consulted for this direction. An empty physical list is treated like a missing one,
 			// as GetPhysHelper treats an empty coded tree.

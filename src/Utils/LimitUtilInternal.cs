@@ -100,11 +100,12 @@ namespace Vector.Conversions.Utils
     #region Member Functions
     /// <summary>
     /// Encodes the lowest value of the atom's encoding and fits it to the atom's byte length. When
-    /// a limit lookup fails the method returns early, leaving the success flag unchanged.
+    /// a limit lookup fails the method returns early, with the success flag cleared.
     /// </summary>
     private void GetMinStream(IConversionAtom iConversion)
     {
       Encoding encoding = iConversion.RawEncoding;
+      mLastConvWorked = false;
 
       switch (encoding)
       {
@@ -396,6 +397,7 @@ namespace Vector.Conversions.Utils
     private void GetMaxStream(IConversionAtom conversion)
     {
       Encoding encoding = conversion.RawEncoding;
+      mLastConvWorked = false;
       
       switch (encoding)
       {
