@@ -48,8 +48,9 @@ namespace Vector.Conversions.Utils
 		public static Boolean ResultValid(out ConvResult convResult)
 		{
 			convResult = new ConvResult() { Level = Level.Ok, Validity = Validity.Valid, ValidityDetail = ValidityDetail.NoDetail };
-			// This also returns false, even though the result it builds is valid.
-			return false;
+			// This returns true so callers can return the call's result directly as their success
+			// value.
+			return true;
 		}
 
 		#endregion
