@@ -187,9 +187,8 @@ namespace Vector.Conversions.Utils
 		{
 			try
 			{
-				// With an odd length, bytes[i + 1] goes past the end on the last step; the catch
-				// turns that into false after the earlier pairs have already been swapped.
-				for (var i = 0; i < bytes.Length; i = i + 2)
+				// With an odd length, the last byte has no partner and is left as it is.
+				for (var i = 0; i + 1 < bytes.Length; i = i + 2)
 				{
 					var temp = bytes[i];
 					bytes[i] = bytes[i + 1];
